@@ -1,0 +1,11 @@
+using Shared;
+
+namespace Domain.Features.InventoryFeatures.ProductStockBalanceFeatures;
+
+public class ProductStockBalanceListRequestModel
+{
+    public string? SearchKeyword { get; set; }
+    public bool IncludeDeleted { get; set; }
+
+    public PageSettingModel PageSetting { get; set; } = new();
+}

@@ -1,0 +1,17 @@
+using Avalonia.Controls;
+using Avalonia.Interactivity;
+using SmartLedgerAPP.Features.Auth.LoginViewModels;
+using SmartLedgerAPP.Helpers.Core;
+namespace SmartLedgerAPP.Features.Auth
+{
+    public partial class LoginView : UserControl
+    {
+        /// <summary>
+        /// Never sets DataContext; the markup's bindings expect a LoginViewModel.
+        /// </summary>
+        public LoginView()
+        {
+            InitializeComponent();
+        }
+    }
+}

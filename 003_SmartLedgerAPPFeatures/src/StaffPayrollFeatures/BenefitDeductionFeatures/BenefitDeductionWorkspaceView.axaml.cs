@@ -1,0 +1,33 @@
+using System;
+using Avalonia.Controls;
+
+namespace SmartLedgerAPP.Features.StaffPayrollFeatures.BenefitDeductionFeatures;
+
+public partial class BenefitDeductionWorkspaceView : Window
+{
+    public BenefitDeductionWorkspaceView()
+    {
+        InitializeComponent();
+
+        WindowState = WindowState.Normal;
+    }
+
+    protected override void OnOpened(EventArgs e)
+    {
+        base.OnOpened(e);
+        // Apply normal size again once the window has opened.
+        WindowState = WindowState.Normal;
+    }
+
+    protected override void OnDataContextChanged(EventArgs e)
+    {
+        base.OnDataContextChanged(e);
+
+        if (DataContext is BenefitDeductionWorkspaceViewModel vm)
+        {
+            // Keep any close handler already assigned; otherwise let the view model close this
+            // window.
+            vm.CloseAction ??= () => Close();
+        }
+    }
+}
