@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.HttpResults;
-using Shared.BaseEntity;
 using System.Linq.Expressions;
 
 namespace Shared.Base

@@ -28,7 +28,7 @@ namespace Domain.Features.MasterSetupFeatures.CategoryFeatures
         /// Type is stored as the enum member's name text, not its number, and defaults to
         /// FinishProduct.
         /// </summary>
-        public string Type { get; set; } = EnumCategoryType.FinishProduct.ToString();
+        public string Type { get; set; } = EnumCategoryType.PRODUCT.ToString();
         public string? Description { get; set; }
         public string? Remark { get; set; }
         public int CreatedBy { get; set; }
@@ -57,7 +57,7 @@ namespace Domain.Features.MasterSetupFeatures.CategoryFeatures
         }
         public string CateCode { get; set; } = string.Empty;
         public string Name { get; set; } = string.Empty;
-        public string Type { get; set; } = EnumCategoryType.FinishProduct.ToString();
+        public string Type { get; set; } = EnumCategoryType.PRODUCT.ToString();
         public string? Description { get; set; }
         public string? Remark { get; set; }
         public bool DelFg { get; set; }

@@ -29,7 +29,7 @@ public class ProductUnitRequestModel
     /// <summary>
     /// Unit type classification (EnumUnitType).
     /// </summary>
-    public string Type { get; set; } = EnumUnitType.Purified_Water.ToString();
+    public string Type { get; set; } = EnumUnitType.PRODUCT.ToString();
 
     public int? CategoryId { get; set; }
 

@@ -21,7 +21,7 @@ public class ProductUnitResponseModel
     /// <summary>
     /// Raw enum string value of EnumUnitType
     /// </summary>
-    public string Type { get; set; } = EnumUnitType.Purified_Water.ToString();
+    public string Type { get; set; } = EnumUnitType.PRODUCT.ToString();
 
     /// <summary>
     /// Display name resolved from the enum's description.

@@ -270,7 +270,7 @@ public partial class RawMaterialIssueDialogViewModel : ViewModelBase
     {
         try
         {
-            var categoryTask = _apiService.GetCategoryDropdownByType(EnumCategoryType.RawMaterial.ToString());
+            var categoryTask = _apiService.GetCategoryDropdownByType(EnumCategoryType.RAW.ToString());
             var rawMaterialTask = _apiService.RawMaterialList();
             var productTask = _apiService.GetPurifiedWaterProductLookup();
             var staffTask = _apiService.GetStaffLookup();

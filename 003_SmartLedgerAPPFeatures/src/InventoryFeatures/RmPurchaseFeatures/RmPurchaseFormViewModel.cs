@@ -219,7 +219,7 @@ namespace SmartLedgerAPP.Features.InventoryFeatures.RmPurchaseFeatures
                 });
 
                 var staffTask = _apiService.GetStaffLookup();
-                var categoryTask = _apiService.GetCategoryDropdownByType(EnumCategoryType.RawMaterial.ToString());
+                var categoryTask = _apiService.GetCategoryDropdownByType(EnumCategoryType.RAW.ToString());
                 var rawMaterialTask = _apiService.RawMaterialList();
                 var exchangeRateTask = _apiService.ExchangeRateList();
 

@@ -126,7 +126,7 @@ public partial class PricingTermFormViewModel : ViewModelBase
         try
         {
             var productTask = _apiService.GetPurifiedWaterProductLookup();
-            var unitTask = _apiService.GetProductUnitDropdownByType(EnumUnitType.Base.ToString());
+            var unitTask = _apiService.GetProductUnitDropdownByType(EnumUnitType.PRODUCT.ToString());
 
             // Both requests run at once. If either one fails, WhenAll throws and neither list is
             // assigned, even when the other request succeeded.

@@ -63,7 +63,7 @@ public partial class PurifiedWaterProductFormViewModel : ViewModelBase
     {
         try
         {
-            var result = await _apiService.GetProductUnitDropdownByType(EnumUnitType.PRODUCTUNIT.ToString());
+            var result = await _apiService.GetProductUnitDropdownByType(EnumUnitType.PRODUCT.ToString());
 
             if (result != null && result.IsSuccess && result.Data != null)
             {

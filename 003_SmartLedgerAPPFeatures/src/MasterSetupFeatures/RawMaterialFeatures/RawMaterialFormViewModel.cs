@@ -251,7 +251,7 @@ namespace SmartLedgerAPP.Features.MasterSetupFeatures.RawMaterialFeatures
             {
                 // nameof sends the enum member's name as the query text, so only units of that
                 // type are offered.
-                var unitTypeQuery = nameof(EnumUnitType.Primary);
+                var unitTypeQuery = nameof(EnumUnitType.RAW);
 
                 var result = await _apiService.GetProductUnitDropdownByType(unitTypeQuery);
 
@@ -273,7 +273,7 @@ namespace SmartLedgerAPP.Features.MasterSetupFeatures.RawMaterialFeatures
             {
                 // nameof sends the enum member's name as the query text, limiting the choices to
                 // that category type.
-                var categoryTypeQuery = nameof(EnumCategoryType.RawMaterial);
+                var categoryTypeQuery = nameof(EnumCategoryType.RAW);
                 var result = await _apiService.GetCategoryDropdownByType(categoryTypeQuery);
 
                 if (result is { IsSuccess: true, Data: not null })

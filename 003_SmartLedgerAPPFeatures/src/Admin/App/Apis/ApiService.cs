@@ -85,7 +85,7 @@ namespace Admin.App.Apis
             try
             {
                 // POST:{endpoint} via HttpClientService
-                return await _httpClient.Execute<T>(EnumHttpMethod.POST, endpoint, payload);
+                return await _httpClient.Execute<T>(EnumHttpMethod.Post, endpoint, payload);
             }
             finally
             {

@@ -1,0 +1,6 @@
+namespace Database.AppDbContextModels;
+
+public partial class Product
+{
+    public int Id { get; set; }
+}

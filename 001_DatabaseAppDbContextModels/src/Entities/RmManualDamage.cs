@@ -1,0 +1,15 @@
+namespace Database.AppDbContextModels;
+
+public partial class RmManualDamage
+{
+    public int Id { get; set; }
+    public int RawMaterialId { get; set; }
+    public decimal DamagedQty { get; set; }
+    public DateOnly DamageDate { get; set; }
+    public string? Reason { get; set; }
+    public string? Remark { get; set; }
+    public bool DelFg { get; set; }
+    public DateTime CreatedDate { get; set; }
+    public int? CreatedBy { get; set; }
+    public int? ModifiedBy { get; set; }
+}
