@@ -1,7 +1,7 @@
 using Database.AppDbContextModels;
 using Microsoft.Extensions.Options;
 using Shared;
-using Shared.DevCode;
+using static Shared.DevCode;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;

@@ -15,9 +15,9 @@ public interface IUserProfileService
     Task<Result<UserProfileResponseModel>> UpdateProfileAsync(UpdateProfileRequestModel request);
     Task<Result<UserProfileResponseModel>> UploadProfileImageAsync(long userId, IFormFile imageFile);
     /// <summary>
-    /// Returns null when no file is resolved for the path; otherwise gives the content type and
-    /// file name for serving.
+    /// Returns null when no file is resolved for the path; otherwise gives the physical path and
+    /// content type for serving.
     /// </summary>
-    Task<(string contentType, string fileName)?> GetProfileImageFileAsync(string relativePath);
+    Task<(string PhysicalPath, string ContentType)?> GetProfileImageFileAsync(string relativePath);
     Task<Result<UserProfileResponseModel>> UpdatePasswordAsync(UpdatePasswordRequestModel request);
 }

@@ -150,12 +150,12 @@ public class UserProfileService : IUserProfileService
             return Result<UserProfileResponseModel>.BadRequestError("New password and confirm password do not match.", new UserProfileResponseModel());
         }
 
-        if (!VerifyPassword(request.CurrentPassword, user.Password))
+        if (!VerifyPassword(request.CurrentPassword, user.PasswordHash))
         {
             return Result<UserProfileResponseModel>.BadRequestError("Current password is incorrect.", new UserProfileResponseModel());
         }
 
-        user.Password = BCrypt.Net.BCrypt.HashPassword(request.NewPassword);
+        user.PasswordHash = BCrypt.Net.BCrypt.HashPassword(request.NewPassword);
         _context.Users.Update(user);
         await _context.SaveChangesAsync();
 
