@@ -1,6 +1,5 @@
 using Shared;
 using Shared.Models;
-using Shared.DevCode;
 using Database;
 
 namespace Domain.Features.MasterSetupFeatures.ExchangeRateFeatures;

@@ -19,6 +19,8 @@ namespace Domain.Features.MasterSetupFeatures.PurifiedWaterProductFeatures
         public int? UnitId { get; set; }
         public string? UnitName { get; set; }
 
+        public decimal SuggestionPrice { get; set; }
+
         /// <summary>
         /// Computed on read, so it always follows the code and name, e.g. "P01 - Water 1L".
         /// </summary>

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Options;
 using Shared;
 using Shared.Base;
-using Shared.Contants;
 using Shared.Extensions;
 
 namespace Domain.Features.MasterSetupFeatures.PurifiedWaterProductFeatures

@@ -112,8 +112,8 @@ public partial class PurifiedWaterProductService : IPurifiedWaterProductService
         {
             // Step 1: Generate unique serial tracker code for Purified Water Product
             var productCode = await _serialTrackerService.GenerateUniqueSerialCodeAsync(
-                code: "WP",
-                existenceChecker: async (code) =>
+                prefix: "WP",
+                isCodeTakenAsync: async (code) =>
                 {
                     // Checks every row, soft-deleted ones included, so a generated code never
                     // reuses a code held by a deleted product.

@@ -1,10 +1,8 @@
-using Domain.Features.PurchaseRequestFeatures;
 using Domain.Features.SerialTrackerFeatures;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Options;
 using Shared;
 using Shared.Base;
-using Shared.Contants;
 using Shared.Extensions;
 
 namespace Domain.Features.MasterSetupFeatures.RawMaterialFeatures

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Database.ApplicationModels;
 using Database.AppDbContextModels;
 using Domain.Features.SerialTrackerFeatures;
 using Mapster;
