@@ -2,6 +2,17 @@ using Shared;
 
 namespace Domain.Features.StaffPayrollFeatures.AttendanceBonusSettingFeatures;
 
+/// <summary>
+/// Rules are classed by effective period: past rules are Superseded, the current one is InForce,
+/// and future ones are Scheduled.
+/// </summary>
+public enum AttendanceBonusRuleStatus
+{
+    Superseded,
+    InForce,
+    Scheduled,
+}
+
 public interface IAttendanceBonusSettingService
 {
     Task<Result<AttendanceBonusSettingResponseModel>> CreateAsync(AttendanceBonusSettingRequestModel request);

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
-using Database.Base;
 using Mapster;
 using Shared;
 using Shared.Models;
-using Shared.Utils;
 
 namespace Domain.Features.StaffPayrollFeatures.StaffAttendanceFeatures;
 

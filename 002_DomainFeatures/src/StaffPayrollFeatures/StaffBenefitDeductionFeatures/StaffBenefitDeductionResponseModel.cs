@@ -46,4 +46,43 @@ namespace Domain.Features.StaffPayrollFeatures.StaffBenefitDeductionFeatures
         /// </summary>
         public decimal TotalDeductionsSettled { get; set; }
     }
+
+    /// <summary>
+    /// One benefit or deduction line of a staff member (built by BuildLine).
+    /// </summary>
+    public class StaffBenefitDeductionLineResponseModel
+    {
+        public int Id { get; set; }
+        public int StaffId { get; set; }
+        public string StaffCode { get; set; } = string.Empty;
+        public string StaffName { get; set; } = string.Empty;
+        public string Position { get; set; } = string.Empty;
+        public string Type { get; set; } = string.Empty;
+        public string TypeDisplay { get; set; } = string.Empty;
+        public string PayoutFrequency { get; set; } = string.Empty;
+        public string ItemName { get; set; } = string.Empty;
+        public decimal Amount { get; set; }
+        public DateOnly EntryDate { get; set; }
+        public string? TargetMonth { get; set; }
+        public string DateDisplay { get; set; } = string.Empty;
+        public bool IsSettled { get; set; }
+        public string StatusDisplay { get; set; } = string.Empty;
+        public string? Remark { get; set; }
+        public int? PayrollId { get; set; }
+    }
+
+    /// <summary>
+    /// Per-staff benefit and deduction totals with the unsettled remainder.
+    /// </summary>
+    public class StaffBenefitDeductionStaffSummaryResponseModel
+    {
+        public int StaffId { get; set; }
+        public string StaffCode { get; set; } = string.Empty;
+        public string StaffName { get; set; } = string.Empty;
+        public string Position { get; set; } = string.Empty;
+        public decimal TotalBenefits { get; set; }
+        public decimal TotalDeductions { get; set; }
+        public decimal RemainingAmount { get; set; }
+        public string? SettlementMonthDisplay { get; set; }
+    }
 }

@@ -104,4 +104,48 @@ namespace Domain.Features.StaffPayrollFeatures.StaffFeatures
         /// </summary>
         public PageSettingModel PageSetting { get; set; } = new PageSettingModel();
     }
+
+    /// <summary>
+    /// Response model for Staff; the emergency-contact fields come from the staff member's
+    /// lowest-Id live contact, and BaseSalary from the open job history.
+    /// </summary>
+    public class StaffResponseModel
+    {
+        public int Id { get; set; }
+        public string StaffCode { get; set; } = string.Empty;
+        public string Name { get; set; } = string.Empty;
+        public DateOnly Dob { get; set; }
+        public string Gender { get; set; } = string.Empty;
+        public string Nrc { get; set; } = string.Empty;
+        public string Position { get; set; } = string.Empty;
+        public DateOnly JoinDate { get; set; }
+        public decimal BaseSalary { get; set; }
+        public string? Remark { get; set; }
+        public string Address { get; set; } = string.Empty;
+        public string Phone { get; set; } = string.Empty;
+        public string? EmergencyContactName { get; set; }
+        public string? EmergencyContactPhone { get; set; }
+        public string? EmergencyContactRelationship { get; set; }
+        public string? EmergencyContactAddress { get; set; }
+        public bool DelFg { get; set; }
+        public DateTime CreatedDate { get; set; }
+        public int? CreatedBy { get; set; }
+        public DateTime? ModifiedDate { get; set; }
+        public int? ModifiedBy { get; set; }
+    }
+
+    /// <summary>
+    /// Staff entry for dropdowns; DisplayText is what the lookup lists show.
+    /// </summary>
+    public class StaffLookupResponseModel
+    {
+        public int Id { get; set; }
+        public string StaffCode { get; set; } = string.Empty;
+        public string Name { get; set; } = string.Empty;
+        public string Position { get; set; } = string.Empty;
+        public string Gender { get; set; } = string.Empty;
+        public DateOnly Dob { get; set; }
+        public string Nrc { get; set; } = string.Empty;
+        public string DisplayText => string.IsNullOrWhiteSpace(StaffCode) ? Name : $"{StaffCode} - {Name}";
+    }
 }

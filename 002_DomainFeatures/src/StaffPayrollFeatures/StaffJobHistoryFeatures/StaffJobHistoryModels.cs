@@ -93,3 +93,23 @@ public class StaffJobHistoryListRequestModel
     public int? StaffId { get; set; }
     public PageSettingModel PageSetting { get; set; } = new();
 }
+
+public class StaffJobHistoryStaffSummaryResponseModel
+{
+    public int StaffId { get; set; }
+    public string StaffCode { get; set; } = string.Empty;
+    public string StaffName { get; set; } = string.Empty;
+    public string Position { get; set; } = string.Empty;
+    public string Gender { get; set; } = string.Empty;
+    public DateOnly Dob { get; set; }
+    public string DobDisplay { get; set; } = string.Empty;
+    public string Nrc { get; set; } = string.Empty;
+    /// <summary>
+    /// Null when the staff member has no live job history.
+    /// </summary>
+    public decimal? BaseSalary { get; set; }
+    public bool IsSalarySet { get; set; }
+    public string SalaryDisplay { get; set; } = string.Empty;
+    public DateOnly? EffectiveStartDate { get; set; }
+    public string EffectiveDateDisplay { get; set; } = string.Empty;
+}

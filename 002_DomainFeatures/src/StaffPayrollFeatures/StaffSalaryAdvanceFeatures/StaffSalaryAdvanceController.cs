@@ -1,4 +1,3 @@
-using Domain.Features.UserAuthFeatures.UserLoginFeatures;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Options;
