@@ -38,7 +38,7 @@ namespace Domain.Features.InventoryFeatures.ProductStockBalanceFeatures
                 query = query.Search(request.PageSetting, searchableColumns);
                 query = query.Sort(request.PageSetting);
                 var response = query.ToPageResponse(request.PageSetting);
-                return Result<PagingResponse<ProductStockBalanceResponseModel>>.Success(response);
+                return response;
             }
             catch (Exception) { throw; }
         }

@@ -88,34 +88,36 @@ public partial class RmAdjustmentService : IRmAdjustmentService
 
     public async Task<Result<List<RmPurchaseReceiptLookupResponseModel>>> GetPurchaseReceiptLookupAsync()
     {
-        // Inner joins drop any receipt whose item, material, category, order, truck or supplier
-        // row is missing. The DelFg filter below also drops any receipt where one of those rows is
-        // deleted.
+        // Inner joins drop any receipt whose item, material, order or supplier row is missing;
+        // the unit is optional. The DelFg filter below also drops any receipt where one of those
+        // rows is deleted.
         var receipts = await _context.RmPurchaseReceipts
             .Where(x => x.Id > 0)
             .Join(_context.RmPurchaseItems, receipt => receipt.PurchaseItemId, item => item.Id, (receipt, item) => new { receipt, item })
             .Join(_context.RawMaterials, rr => rr.item.RawMaterialId, rm => rm.Id, (rr, rm) => new { rr.receipt, rr.item, rm })
-            .Join(_context.RawMaterialCategories, x => x.rm.RawMaterialCategoryId, c => c.Id, (x, c) => new { x.receipt, x.item, x.rm, c })
-            .Join(_context.RmPurchaseOrders, x => x.receipt.PurchaseOrderId, po => po.Id, (x, po) => new { x.receipt, x.item, x.rm, x.c, po })
-            .Join(_context.TruckDetails, x => x.po.TruckDetailId, td => td.Id, (x, td) => new { x.receipt, x.item, x.rm, x.c, x.po, td })
-            .Join(_context.Suppliers, x => x.po.SupplierId, s => s.Id, (x, s) => new { x.receipt, x.item, x.rm, x.c, x.po, td = x.td, sp = s })
-            .Where(x => x.receipt.DelFg == false && x.item.DelFg == false && x.rm.DelFg == false && x.c.DelFg == false && x.po.DelFg == false && x.td.DelFg == false && x.sp.DelFg == false)
+            .Join(_context.RmPurchases, x => x.item.RmPurchaseId, po => po.Id, (x, po) => new { x.receipt, x.item, x.rm, po })
+            .Join(_context.Suppliers, x => x.po.SupplierId, s => s.Id, (x, s) => new { x.receipt, x.item, x.rm, x.po, sp = s })
+            .GroupJoin(_context.ProductUnits, x => x.rm.UnitId, u => (int?)u.Id, (x, u) => new { x, u })
+            .SelectMany(g => g.u.DefaultIfEmpty(), (g, u) => new { g.x.receipt, g.x.item, g.x.rm, g.x.po, g.x.sp, u })
+            .Where(x => x.receipt.DelFg == false && x.item.DelFg == false && x.rm.DelFg == false && x.po.DelFg == false && x.sp.DelFg == false)
             .OrderByDescending(x => x.receipt.ModifiedDate ?? x.receipt.CreatedDate)
-            .Select(x => new RmPurchaseReceiptLookupResponseModel(
-                x.receipt.Id,
-                x.receipt.ReceivedQty,
-                x.item.RawMaterialId,
-                x.rm.Code,
-                x.rm.Name,
-                x.rm.RawMaterialCategoryId,
-                x.c.Name,
-                x.sp.Id,
-                x.sp.Name,
-                x.po.Id,
-                x.po.PurchaseNo,
-                x.po.TruckDetailId,
-                x.td.RegNo
-            ))
+            .Select(x => new RmPurchaseReceiptLookupResponseModel
+            {
+                Id = x.receipt.Id,
+                PurchaseItemId = x.item.Id,
+                RawMaterialId = x.item.RawMaterialId,
+                RawMaterialCode = x.rm.RmCode,
+                RawMaterialName = x.rm.Name,
+                UnitName = x.u == null ? null : x.u.UnitName,
+                PurchaseNo = x.po.PurchaseNo,
+                SupplierName = x.sp.Name,
+                ReceivedQty = x.receipt.ReceivedQty,
+                ReceiptDate = x.receipt.ReceiptDate,
+                // Damage already booked against this receipt by live adjustments.
+                AlreadyAdjustedQty = _context.RmAdjustments
+                    .Where(a => a.PurchaseReceiptId == x.receipt.Id && !a.DelFg)
+                    .Sum(a => (decimal?)a.DamagedQty) ?? 0m
+            })
             .ToListAsync();
 
         return Result<List<RmPurchaseReceiptLookupResponseModel>>.Success(receipts, "Success");
@@ -380,10 +382,10 @@ public partial class RmAdjustmentService : IRmAdjustmentService
             var movement = await _rmStockLedgerService.PostMovementAsync(
                 rawMaterialId,
                 movementType: "REPLACEMENT",
-                referenceType: "rm_adjustment_replacement",
-                referenceId: replacement.Id,
-                qty: replacement.ReplacedQty,
-                occurredOn: replacement.ReplacementDate,
+                sourceTable: "rm_adjustment_replacement",
+                sourceId: replacement.Id,
+                qtyChange: replacement.ReplacedQty,
+                movementDate: replacement.ReplacementDate,
                 createdBy: replacement.CreatedBy,
                 remark: replacement.Remark);
 
@@ -411,14 +413,18 @@ public partial class RmAdjustmentService : IRmAdjustmentService
             .Where(x => x.RmAdjustmentId == rmAdjustmentId && !x.DelFg)
             .OrderByDescending(x => x.ReplacementDate)
             .ThenByDescending(x => x.CreatedDate)
-            .Select(x => new RmAdjustmentReplacementResponseModel(
-                x.Id,
-                x.RmAdjustmentId,
-                x.ReplacementDate,
-                x.ReplacedQty,
-                x.ReceivedBy,
-                x.ReceivedByNavigation == null ? null : x.ReceivedByNavigation.Name,
-                x.Remark))
+            .Select(x => new RmAdjustmentReplacementResponseModel
+            {
+                Id = x.Id,
+                RmAdjustmentId = x.RmAdjustmentId,
+                ReplacementDate = x.ReplacementDate,
+                ReplacedQty = x.ReplacedQty,
+                ReceivedBy = x.ReceivedBy,
+                ReceivedByStaffCode = x.ReceivedByNavigation == null ? null : x.ReceivedByNavigation.StaffCode,
+                ReceivedByStaffName = x.ReceivedByNavigation == null ? null : x.ReceivedByNavigation.Name,
+                Remark = x.Remark,
+                CreatedDate = x.CreatedDate
+            })
             .ToListAsync();
 
         return Result<List<RmAdjustmentReplacementResponseModel>>.Success(response, "Success");
@@ -477,10 +483,10 @@ public partial class RmAdjustmentService : IRmAdjustmentService
         return await _rmStockLedgerService.PostMovementAsync(
             rawMaterialId,
             movementType: "DAMAGE",
-            referenceType: "rm_adjustment",
-            referenceId: entity.Id,
-            qty: -entity.DamagedQty,
-            occurredOn: entity.AdjustmentDate,
+            sourceTable: "rm_adjustment",
+            sourceId: entity.Id,
+            qtyChange: -entity.DamagedQty,
+            movementDate: entity.AdjustmentDate,
             createdBy: entity.CreatedBy,
             remark: entity.Reason);
     }

@@ -192,9 +192,9 @@ public class RmPurchaseReceiptService : IRmPurchaseReceiptService
             
             PurchaseItemId = item.Id,
             RawMaterialId = item.RawMaterialId,
-            RawMaterialCode = item.RawMaterial?.Code ?? "-",
+            RawMaterialCode = item.RawMaterial?.RmCode ?? "-",
             RawMaterialName = item.RawMaterial?.Name ?? "-",
-            UnitName = item.RawMaterial?.Unit?.Name,
+            UnitName = item.RawMaterial?.Unit?.UnitName,
             
             OrderedQty = item.OrderedQty,
             TotalReceivedQty = totalReceived,

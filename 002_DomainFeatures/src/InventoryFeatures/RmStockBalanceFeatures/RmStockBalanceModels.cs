@@ -79,6 +79,7 @@ public class RmManualDamageResponseModel
 public class RmStockLedgerRequestModel
 {
     public int RawMaterialId { get; set; }
+    public string? MovementType { get; set; }
     public DateOnly? FromDate { get; set; }
     public DateOnly? ToDate { get; set; }
 }

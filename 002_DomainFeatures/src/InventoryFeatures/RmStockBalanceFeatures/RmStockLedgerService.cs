@@ -192,17 +192,17 @@ public class RmStockLedgerService : IRmStockLedgerService
 
     public async Task<Shared.Result<List<RmStockLedgerResponseModel>>> GetLedgerAsync(RmStockLedgerRequestModel request)
     {
-        // A left join keeps ledger rows whose material is soft-deleted. Their RawMaterialName
-        // comes back null.
+        // A left join keeps ledger rows whose material is soft-deleted. Their RmCode and RmName
+        // come back empty.
         var query = _context.RmStockLedgers
             .AsNoTracking()
             .Where(x => x.RawMaterialId == request.RawMaterialId)
-                .LeftJoin(
+                .GroupJoin(
                     _context.RawMaterials.Where(x => !x.DelFg),
                         og => og.RawMaterialId,
                         i => i.Id,
                     (og, i) => new { og, i })
-                .AsSplitQuery();
+                .SelectMany(x => x.i.DefaultIfEmpty(), (x, i) => new { x.og, i });
 
         // A null MovementType means no filter on type. The date bounds are inclusive on both ends.
         if (request.MovementType != null)
@@ -210,14 +210,14 @@ public class RmStockLedgerService : IRmStockLedgerService
             query = query.Where(x => x.og.MovementType == request.MovementType);
         }
 
-        if (request.StartDate.HasValue)
+        if (request.FromDate.HasValue)
         {
-            query = query.Where(x => x.og.MovementDate >= request.StartDate.Value);
+            query = query.Where(x => x.og.MovementDate >= request.FromDate.Value);
         }
 
-        if (request.EndDate.HasValue)
+        if (request.ToDate.HasValue)
         {
-            query = query.Where(x => x.og.MovementDate <= request.EndDate.Value);
+            query = query.Where(x => x.og.MovementDate <= request.ToDate.Value);
         }
 
         var queryData = await query.ToListAsync();
@@ -227,13 +227,14 @@ public class RmStockLedgerService : IRmStockLedgerService
         {
             Id = x.og.Id,
             RawMaterialId = x.og.RawMaterialId,
-            RawMaterialName = x.i?.Name,
+            RmCode = x.i?.RmCode ?? string.Empty,
+            RmName = x.i?.Name ?? string.Empty,
             MovementType = x.og.MovementType,
             SourceTable = x.og.SourceTable,
             SourceId = x.og.SourceId,
             QtyChange = x.og.QtyChange,
             BalanceAfter = x.og.BalanceAfter ?? 0,
-            MovementDate = x.og.MovementDate.ToDateTime(TimeOnly.MinValue),
+            MovementDate = x.og.MovementDate,
             Remark = x.og.Remark,
             CreatedDate = x.og.CreatedDate
         }).ToList();
@@ -313,13 +314,18 @@ public class RmStockLedgerService : IRmStockLedgerService
     /// </summary>
     private async Task<decimal> ComputePendingReplacementAsync(int rawMaterialId)
     {
-        var sentToSupplier = await _context.RmDamageReplacements
-            .Where(x => x.RawMaterialId == rawMaterialId && !x.DelFg)
-            .SumAsync(x => (decimal?)x.DamagedQty) ?? 0m;
+        // Live adjustments of this material, reached through receipt and purchase item.
+        var adjustments = _context.RmAdjustments
+            .Where(a => !a.DelFg)
+            .Join(_context.RmPurchaseReceipts, a => a.PurchaseReceiptId, r => r.Id, (a, r) => new { a, r })
+            .Join(_context.RmPurchaseItems, h => h.r.PurchaseItemId, i => i.Id, (h, i) => new { h.a, i.RawMaterialId })
+            .Where(x => x.RawMaterialId == rawMaterialId);
 
-        var receivedFromSupplier = await _context.RmDamageReplacements
-            .Where(x => x.RawMaterialId == rawMaterialId && !x.DelFg)
-            .SumAsync(x => (decimal?)x.ReplacedQty) ?? 0m;
+        var sentToSupplier = await adjustments
+            .SumAsync(x => (decimal?)x.a.QtyToExchange) ?? 0m;
+
+        var receivedFromSupplier = await adjustments
+            .SumAsync(x => (decimal?)x.a.QtyReplaced) ?? 0m;
 
         return sentToSupplier - receivedFromSupplier;
     }
@@ -417,20 +423,34 @@ public class RmStockLedgerService : IRmStockLedgerService
 
     private async Task<List<RmStockLedger>> BuildReplacementMovementsAsync(DateTime now)
     {
-        return await _context.RmDamageReplacements
+        return await _context.RmAdjustmentReplacements
             .Where(x => !x.DelFg)
-            .Select(x => new RmStockLedger
-            {
-                RawMaterialId = x.RawMaterialId,
-                MovementType = "REPLACEMENT",
-                SourceTable = "rm_damage_replacement",
-                SourceId = x.Id,
-                QtyChange = x.ReplacedQty,
-                MovementDate = x.ReplacedDate,
-                Remark = x.Remark,
-                CreatedDate = now,
-                CreatedBy = x.CreatedBy
-            })
+            .Join(
+                _context.RmAdjustments,
+                x => x.RmAdjustmentId,
+                a => a.Id,
+                (x, a) => new { x, a })
+            .Join(
+                _context.RmPurchaseReceipts,
+                h => h.a.PurchaseReceiptId,
+                r => r.Id,
+                (h, r) => new { h.x, r })
+            .Join(
+                _context.RmPurchaseItems,
+                h => h.r.PurchaseItemId,
+                i => i.Id,
+                (h, i) => new RmStockLedger
+                {
+                    RawMaterialId = i.RawMaterialId,
+                    MovementType = "REPLACEMENT",
+                    SourceTable = "rm_adjustment_replacement",
+                    SourceId = h.x.Id,
+                    QtyChange = h.x.ReplacedQty,
+                    MovementDate = h.x.ReplacementDate,
+                    Remark = h.x.Remark,
+                    CreatedDate = now,
+                    CreatedBy = h.x.CreatedBy
+                })
             .ToListAsync();
     }
 }
