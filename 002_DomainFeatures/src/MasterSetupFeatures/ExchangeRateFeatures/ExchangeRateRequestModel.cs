@@ -3,7 +3,7 @@ using System.ComponentModel.DataAnnotations;
 namespace Domain.Features.MasterSetupFeatures.ExchangeRateFeatures;
 
 /// <summary>
-/// Omitted currencies default to USD and MMK; CreatedBy defaults to "System".
+/// Omitted currencies default to USD and MMK; CreatedBy is the user id, stamped on save.
 /// </summary>
 public class ExchangeRateRequestModel
 {
@@ -34,5 +34,5 @@ public class ExchangeRateRequestModel
 
     public string? Remark { get; set; }
 
-    public string CreatedBy { get; set; } = "System";
+    public int? CreatedBy { get; set; }
 }

@@ -58,7 +58,7 @@ public class PricingTermRequestModel
     /// <summary>
     /// Gets or sets the modified by user identifier
     /// </summary>
-    public string? ModifiedBy { get; set; }
+    public int? ModifiedBy { get; set; }
 }
 
 /// <summary>

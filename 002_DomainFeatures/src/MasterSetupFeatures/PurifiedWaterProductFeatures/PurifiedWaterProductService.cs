@@ -134,7 +134,9 @@ public partial class PurifiedWaterProductService : IPurifiedWaterProductService
             var newProduct = request.Adapt<PurifiedWaterProduct>();
             newProduct.ProductCode = productCode; // Assign the generated serial code
             newProduct.CreatedDate = _baseService.CurrentMyanmarDateTime;
-            // New rows always start as not deleted, whatever the request carried.
+            // New rows always start active and not deleted, whatever the request carried, so
+            // they show in the product lookup.
+            newProduct.ActiveFg = true;
             newProduct.DelFg = false;
 
             // Step 2: Save to database
@@ -251,7 +253,7 @@ public partial class PurifiedWaterProductService : IPurifiedWaterProductService
                     Id = r.Id,
                     ProductCode = r.ProductCode,
                     ProductName = r.ProductName,
-                    CategoryName = r.Categoryname != null ? r.Categoryname.Description : string.Empty,
+                    CategoryName = r.Categoryname != null ? r.Categoryname.Name : string.Empty,
                     UnitName = r.Unitname != null ? r.Unitname.UnitName : string.Empty,
                     SuggestionPrice = r.SuggestionPrice ?? 0
                 })
