@@ -389,6 +389,9 @@ public class StaffBenefitDeductionService : IStaffBenefitDeductionService
                 deduction.ModifiedBy = request.ModifiedBy;
             }
 
+            _context.StaffBenefits.UpdateRange(benefits);
+            _context.StaffDeductions.UpdateRange(deductions);
+
             // Saving is skipped when nothing matched; the call still reports success, so settling
             // twice is harmless.
             if (benefits.Count > 0 || deductions.Count > 0)

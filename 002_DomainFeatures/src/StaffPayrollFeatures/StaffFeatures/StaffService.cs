@@ -289,6 +289,10 @@ namespace Domain.Features.StaffPayrollFeatures.StaffFeatures
                 };
                 await _context.EmergencyContacts.AddAsync(contact);
             }
+            else
+            {
+                _context.EmergencyContacts.Update(contact);
+            }
 
             contact.ContactName = request.EmergencyContactName ?? string.Empty;
             // The phone is normalized again here, so it is stored in 09 form even if this method
