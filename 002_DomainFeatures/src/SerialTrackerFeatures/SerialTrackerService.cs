@@ -117,7 +117,10 @@ public class SerialTrackerService(AppDbContext context, IBaseService baseService
     /// </summary>
     public async Task<SerialTracker?> GetSerialTrackerByPrefixAsync(string prefix)
     {
+        // Tracked, so a second code for the same prefix in one request gets the instance already
+        // updated instead of a copy that Update could not attach.
         var tracker = await context.SerialTrackers
+            .AsTracking()
             .FirstOrDefaultAsync(x => x.Prefix == prefix && !x.DelFg);
 
         if (tracker == null)
