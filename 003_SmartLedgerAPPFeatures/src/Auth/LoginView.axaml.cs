@@ -1,7 +1,5 @@
 using Avalonia.Controls;
 using Avalonia.Interactivity;
-using SmartLedgerAPP.Features.Auth.LoginViewModels;
-using SmartLedgerAPP.Helpers.Core;
 namespace SmartLedgerAPP.Features.Auth
 {
     public partial class LoginView : UserControl

@@ -28,7 +28,7 @@ namespace CompiledAvaloniaXaml {
         {
             // The context carries the parent stack and name scope that the resource extensions
             // use. The path identifies this style sheet when resources are resolved.
-            var context = new XamlIlContext.Context<Styles>(serviceProvider, new object[] { ServiceSingletons2.Singleton }, @"avares://SmartLedgerAPP/Styles/GlobalStyle.axaml");
+            var context = new StyleBuildContext.Context<Styles>(serviceProvider, new object[] { StyleBuildContext.Singleton }, @"avares://SmartLedgerAPP/Styles/GlobalStyle.axaml");
             context.RootObject = styles;
             context.IntermediateRoot = styles;
             // Styles stays at the bottom of the parent stack for the whole method. Every push
@@ -653,7 +653,7 @@ namespace CompiledAvaloniaXaml {
                 var setter = new Setter();
                 context.PushParent(setter);
                 setter.Property = property;
-                context.ProvideTargetProperty = XamlIlHelpers.hlz();
+                context.ProvideTargetProperty = StyleBuildContext.SetterValueProperty();
                 var value = provideValue(context);
                 context.ProvideTargetProperty = null;
                 setter.Value = value;

@@ -1,3 +1,4 @@
+using Avalonia.Styling;
 namespace CompiledAvaloniaXaml
 {
     public partial class DataListStyles

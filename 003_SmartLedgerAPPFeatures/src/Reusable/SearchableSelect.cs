@@ -49,7 +49,7 @@ public class SearchableSelect : AutoCompleteBox
     /// </summary>
     protected override Type StyleKeyOverride => typeof(AutoCompleteBox);
 
-    protected override void OnGotFocus(FocusChangedEventArgs e)
+    protected override void OnGotFocus(GotFocusEventArgs e)
     {
         base.OnGotFocus(e);
         OpenDropDown();

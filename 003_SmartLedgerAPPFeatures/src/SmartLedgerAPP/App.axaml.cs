@@ -112,17 +112,13 @@ public class App : Application
         services.AddSingleton<IDialogService, DialogService>();
         services.AddSingleton<ILoadingService, LoadingService>();
 
-        var appSettings = new CustomSettingModel
-        {
-            AppVersion = "Beta 1.0.0",
-            ApiBaseUrl = "https://api.ledger.example/",
-            EnableEncryption = false,
-            DefaultLanguage = "en-US"
-        };
+        // Config/appsettings.json names the stage; Config/custom-setting-{stage}.json holds the settings.
+        var appSettings = ConfigurationExtension.LoadStageConfig();
         services.AddSingleton(appSettings);
-        // One instance is registered both directly and as IOptions, so both injection styles read
-        // the same object.
+        // One instance is registered directly, as IOptions and as IOptionsMonitor, so every
+        // injection style reads the same object.
         services.AddSingleton<IOptions<CustomSettingModel>>(Options.Create(appSettings));
+        services.AddSingleton<IOptionsMonitor<CustomSettingModel>>(new FixedOptionsMonitor<CustomSettingModel>(appSettings));
 
         services.AddHttpClient();
         services.AddTransient<AuthTokenHandler>();
@@ -154,5 +150,13 @@ public class App : Application
         services.AddTransient<DashboardViewModel>();
         services.AddTransient<LoggedInShellViewModel>();
         services.AddTransient<UserProfileViewModel>();
+    }
+
+    /// <summary>The settings do not change while the app runs, so the monitor only hands out the one instance.</summary>
+    private sealed class FixedOptionsMonitor<T>(T value) : IOptionsMonitor<T>
+    {
+        public T CurrentValue => value;
+        public T Get(string? name) => value;
+        public IDisposable? OnChange(Action<T, string?> listener) => null;
     }
 }

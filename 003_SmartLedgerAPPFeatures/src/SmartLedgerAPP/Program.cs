@@ -19,7 +19,6 @@ internal sealed class Program
     {
         return AppBuilder.Configure<App>()
             .UsePlatformDetect()
-            .WithDataAnnotationsValidation()
             .WithInterFont()
             .LogToTrace()
             .UseSkia();

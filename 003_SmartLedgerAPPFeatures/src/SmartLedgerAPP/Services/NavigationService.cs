@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace SmartLedgerAPP.Services;
 
-public class NavigationService(IServiceProvider serviceProvider) : ObservableObject, INavigationService
+public partial class NavigationService(IServiceProvider serviceProvider) : ObservableObject, INavigationService
 {
     [ObservableProperty]
     private ViewModelBase _currentView;

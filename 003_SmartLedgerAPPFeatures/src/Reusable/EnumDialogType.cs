@@ -1,0 +1,8 @@
+namespace SmartLedgerAPP.Features.Reusable;
+
+public enum EnumDialogType
+{
+    Success,
+    Error,
+    Warning
+}

@@ -1,0 +1,15 @@
+using System.ComponentModel;
+using SmartLedgerAPP.ViewModels;
+
+namespace SmartLedgerAPP.Services;
+
+/// <summary>The page shown in the main window and the way back (implemented by NavigationService).</summary>
+public interface INavigationService : INotifyPropertyChanged
+{
+    ViewModelBase CurrentView { get; }
+    bool CanGoBack { get; }
+    void NavigateTo<TViewModel>() where TViewModel : ViewModelBase;
+    void NavigateTo(ViewModelBase viewModel);
+    void ResetTo<TViewModel>() where TViewModel : ViewModelBase;
+    void GoBack();
+}
