@@ -76,7 +76,7 @@ public static class ChartRenderer
             plot.Grid.XAxisStyle.MajorLineStyle.IsVisible = false;
         }
 
-        var valueAxis = horizontal ? plot.Axes.Bottom : plot.Axes.Left;
+        ScottPlot.IAxis valueAxis = horizontal ? plot.Axes.Bottom : plot.Axes.Left;
         if (showValueAxis)
         {
             valueAxis.TickGenerator = new ScottPlot.TickGenerators.NumericAutomatic
