@@ -62,9 +62,9 @@ public static class FeatureManager
     {
         builder.Services.AddHttpContextAccessor();
 
-        // Supplies the IOptions<AuthSettingModel> that the JWT bearer setup reads, built from
-        // TokenService.TempAuthSetting rather than from configuration.
-        builder.Services.AddSingleton(Microsoft.Extensions.Options.Options.Create(TokenService.TempAuthSetting));
+        // Supplies the IOptions<AuthSettingModel> that the JWT bearer setup reads, bound from the
+        // "Auth" section of the configuration (Auth:SigningKey, Auth:Issuer, ...).
+        builder.Services.Configure<Shared.AuthSettingModel>(builder.Configuration.GetSection("Auth"));
         builder.Services.AddScoped<Shared.Base.IBaseService, Shared.Base.BaseService>();
 
         builder.Services.AddScoped<ITokenService, TokenService>();

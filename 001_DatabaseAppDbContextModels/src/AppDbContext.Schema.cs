@@ -1,0 +1,26 @@
+using Microsoft.EntityFrameworkCore;
+
+namespace Database.AppDbContextModels;
+
+/// <summary>
+/// The schema: created from the model when the database has no tables yet (the API start calls this),
+/// then the NRC reference rows (Data/nrc.csv) are added while the nrc table is empty.
+/// </summary>
+public partial class AppDbContext
+{
+    public async Task CreateSchemaAsync()
+    {
+        await Database.EnsureCreatedAsync();
+        if (await Nrcs.AnyAsync()) return;
+
+        using var stream = typeof(AppDbContext).Assembly.GetManifestResourceStream("Database.Data.nrc.csv")!;
+        using var reader = new StreamReader(stream);
+        while (await reader.ReadLineAsync() is { } line)
+        {
+            var parts = line.Split(',');
+            if (parts.Length != 3 || !int.TryParse(parts[0], out var stateCode)) continue;
+            Nrcs.Add(new Nrc { NrcCode = stateCode, NameEn = parts[1].Trim(), NameMm = parts[2].Trim() });
+        }
+        await SaveChangesAsync();
+    }
+}
