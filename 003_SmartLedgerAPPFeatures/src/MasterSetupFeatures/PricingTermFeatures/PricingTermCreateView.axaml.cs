@@ -1,0 +1,23 @@
+using Avalonia.Controls;
+using System;
+
+namespace SmartLedgerAPP.Features.MasterSetupFeatures.PricingTermFeatures;
+
+public partial class PricingTermCreateView : Window
+{
+    public PricingTermCreateView()
+    {
+        InitializeComponent();
+    }
+
+    protected override void OnDataContextChanged(EventArgs e)
+    {
+        base.OnDataContextChanged(e);
+        if (DataContext is PricingTermFormViewModel vm)
+        {
+            // Assigns CloseAction only when unset, so any close handler the form already has is
+            // kept.
+            vm.CloseAction ??= () => Close();
+        }
+    }
+}
