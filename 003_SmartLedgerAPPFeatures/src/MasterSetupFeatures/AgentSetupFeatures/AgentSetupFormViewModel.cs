@@ -6,7 +6,6 @@ using Domain.Features.MasterSetupFeatures.AgentSetupFeatures;
 using Domain.Features.MasterSetupFeatures.TownshipListFeatures;
 using Microsoft.Extensions.DependencyInjection;
 using SmartLedgerAPP.Services;
-using SmartLedgerAPP.Messages;
 using SmartLedgerAPP.ViewModels;
 using System;
 using System.Collections.ObjectModel;
