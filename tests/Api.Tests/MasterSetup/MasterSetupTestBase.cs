@@ -28,15 +28,15 @@ public abstract class MasterSetupTestBase
     protected async Task<T?> Ok<T>(string route, object? payload)
     {
         var reply = await Client.PostAsync<T>(route, payload);
-        Assert.True(reply.Result.IsSuccess, $"{route}: {reply.Status} {reply.Result.Message}");
-        return reply.Result.Data;
+        Assert.True(reply.Result?.IsSuccess == true, $"{route}: {reply.Status} {reply.Result?.Message}");
+        return reply.Result!.Data;
     }
 
     protected async Task Refused<T>(string route, object? payload, EnumRespType type)
     {
         var reply = await Client.PostAsync<T>(route, payload);
         Assert.Equal(HttpStatusCode.BadRequest, reply.Status);
-        Assert.Equal(type, reply.Result.Type);
+        Assert.Equal(type, reply.Result!.Type);
     }
 
     protected async Task<List<T>> Find<T>(string controller, string term, bool includeDeleted = false)
