@@ -174,6 +174,7 @@ public class RmPurchaseReceiptService : IRmPurchaseReceiptService
                 ReceivedQty = r.ReceivedQty,
                 RemainingQtyAfter = r.RemainingQty,
                 ReceiptDate = r.ReceiptDate,
+                ReceivedByName = r.ReceivedByNavigation?.Name,
                 Remark = r.Remark,
                 CreatedDate = r.CreatedDate
             })
