@@ -94,8 +94,10 @@ namespace CompiledAvaloniaXaml {
             CloseStyle(style);
 
             // Search box
-            var searchBox = Selectors.Class(Of(typeof(TextBox)), "search-box");
-            style = OpenStyle(searchBox);
+            // Selectors shared by several styles are made afresh for each use: Avalonia 11's Selectors.Class
+            // adds the class to a type selector in place, which would change the styles already made.
+            Selector searchBox() => Selectors.Class(Of(typeof(TextBox)), "search-box");
+            style = OpenStyle(searchBox());
             SetValue(style, Layoutable.HeightProperty, 40d);
             // Dynamic lookup follows theme changes, unlike the static radius keys.
             SetDynamic(style, TemplatedControl.BackgroundProperty, "color-surface-strong");
@@ -111,17 +113,17 @@ namespace CompiledAvaloniaXaml {
 
             // The template part gets its own background as well. Without it, the template's own
             // state brushes could show through on hover.
-            style = OpenStyle(InTemplate(searchBox, typeof(Border), "PART_BorderElement"));
+            style = OpenStyle(InTemplate(searchBox(), typeof(Border), "PART_BorderElement"));
             SetStatic(style, Border.CornerRadiusProperty, "radius-pill");
             SetDynamic(style, Border.BackgroundProperty, "color-surface-strong");
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(searchBox, ":pointerover"), typeof(Border), "PART_BorderElement"));
+            style = OpenStyle(InTemplate(Selectors.Class(searchBox(), ":pointerover"), typeof(Border), "PART_BorderElement"));
             SetDynamic(style, Border.BackgroundProperty, "color-surface-strong");
             SetDynamic(style, Border.BorderBrushProperty, "color-border-strong");
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(searchBox, ":focus"), typeof(Border), "PART_BorderElement"));
+            style = OpenStyle(InTemplate(Selectors.Class(searchBox(), ":focus"), typeof(Border), "PART_BorderElement"));
             SetDynamic(style, Border.BackgroundProperty, "color-surface-strong");
             SetDynamic(style, Border.BorderBrushProperty, "color-accent");
             // Focus thickens the border to 1.5px. The content may shift by half a pixel on each
@@ -130,31 +132,31 @@ namespace CompiledAvaloniaXaml {
             CloseStyle(style);
 
             // White search box
-            var whiteSearchBox = Selectors.Class(Of(typeof(TextBox)), "search-box--white");
-            style = OpenStyle(whiteSearchBox);
+            Selector whiteSearchBox() => Selectors.Class(Of(typeof(TextBox)), "search-box--white");
+            style = OpenStyle(whiteSearchBox());
             SetDynamic(style, TemplatedControl.BackgroundProperty, "color-surface");
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(whiteSearchBox, typeof(Border), "PART_BorderElement"));
+            style = OpenStyle(InTemplate(whiteSearchBox(), typeof(Border), "PART_BorderElement"));
             SetDynamic(style, Border.BackgroundProperty, "color-surface");
             SetDynamic(style, Border.BorderBrushProperty, "color-border");
             SetValue(style, Border.BorderThicknessProperty, new Thickness(1, 1, 1, 1));
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(whiteSearchBox, ":pointerover"), typeof(Border), "PART_BorderElement"));
+            style = OpenStyle(InTemplate(Selectors.Class(whiteSearchBox(), ":pointerover"), typeof(Border), "PART_BorderElement"));
             SetDynamic(style, Border.BackgroundProperty, "color-surface");
             SetDynamic(style, Border.BorderBrushProperty, "color-border-strong");
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(whiteSearchBox, ":focus"), typeof(Border), "PART_BorderElement"));
+            style = OpenStyle(InTemplate(Selectors.Class(whiteSearchBox(), ":focus"), typeof(Border), "PART_BorderElement"));
             SetDynamic(style, Border.BackgroundProperty, "color-surface");
             SetDynamic(style, Border.BorderBrushProperty, "color-accent");
             SetValue(style, Border.BorderThicknessProperty, new Thickness(1.5, 1.5, 1.5, 1.5));
             CloseStyle(style);
 
             // Data list search box
-            var dataListSearch = Selectors.Class(Of(typeof(TextBox)), "datalist-search");
-            style = OpenStyle(dataListSearch);
+            Selector dataListSearch() => Selectors.Class(Of(typeof(TextBox)), "datalist-search");
+            style = OpenStyle(dataListSearch());
             SetDynamic(style, TemplatedControl.BackgroundProperty, "color-surface-strong");
             SetDynamic(style, TemplatedControl.ForegroundProperty, "color-text");
             SetDynamic(style, TemplatedControl.BorderBrushProperty, "color-border");
@@ -172,7 +174,7 @@ namespace CompiledAvaloniaXaml {
             });
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(dataListSearch, typeof(Border), "PART_BorderElement"));
+            style = OpenStyle(InTemplate(dataListSearch(), typeof(Border), "PART_BorderElement"));
             SetDynamic(style, Border.BackgroundProperty, "color-surface-strong");
             SetDynamic(style, Border.BorderBrushProperty, "color-border");
             SetValue(style, Border.BorderThicknessProperty, new Thickness(1, 1, 1, 1));
@@ -187,7 +189,7 @@ namespace CompiledAvaloniaXaml {
             });
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(dataListSearch, typeof(TextBlock), "PART_Watermark"));
+            style = OpenStyle(InTemplate(dataListSearch(), typeof(TextBlock), "PART_Watermark"));
             SetDynamic(style, TextBlock.ForegroundProperty, "color-text-muted");
             SetValue(style, Animatable.TransitionsProperty, new Transitions
             {
@@ -196,8 +198,8 @@ namespace CompiledAvaloniaXaml {
             CloseStyle(style);
 
             // Inline search button
-            var searchInlineButton = Selectors.Class(Of(typeof(Button)), "search-inline-btn");
-            style = OpenStyle(searchInlineButton);
+            Selector searchInlineButton() => Selectors.Class(Of(typeof(Button)), "search-inline-btn");
+            style = OpenStyle(searchInlineButton());
             // A transparent background lets the button sit inside the search box without hiding
             // it. The hover colour is drawn on the content presenter instead.
             SetValue(style, TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(transparentWhite));
@@ -221,26 +223,26 @@ namespace CompiledAvaloniaXaml {
 
             // This style carries no resource lookups, so it is added directly without a parent
             // push.
-            style = new Style { Selector = InTemplate(searchInlineButton, typeof(ContentPresenter), "PART_ContentPresenter") };
+            style = new Style { Selector = InTemplate(searchInlineButton(), typeof(ContentPresenter), "PART_ContentPresenter") };
             SetValue(style, ContentPresenter.CornerRadiusProperty, new CornerRadius(6, 6, 6, 6));
             styles.Add(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(searchInlineButton, ":pointerover"), typeof(ContentPresenter), "PART_ContentPresenter"));
+            style = OpenStyle(InTemplate(Selectors.Class(searchInlineButton(), ":pointerover"), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-accent-subtle");
             SetDynamic(style, ContentPresenter.ForegroundProperty, "color-accent");
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(searchInlineButton, ":pressed"), typeof(ContentPresenter), "PART_ContentPresenter"));
+            style = OpenStyle(InTemplate(Selectors.Class(searchInlineButton(), ":pressed"), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-accent-subtle");
             SetDynamic(style, ContentPresenter.ForegroundProperty, "color-accent-strong");
             CloseStyle(style);
 
             // Primary button
-            var primaryButton = Selectors.Class(Of(typeof(Button)), "btn-primary");
+            Selector primaryButton() => Selectors.Class(Of(typeof(Button)), "btn-primary");
             // The button template draws everything on PART_ContentPresenter. Background, border,
             // padding and shadow are therefore set there, not on the Button, so the default
             // template brushes do not override them.
-            style = OpenStyle(InTemplate(primaryButton, typeof(ContentPresenter), "PART_ContentPresenter"));
+            style = OpenStyle(InTemplate(primaryButton(), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-accent");
             SetDynamic(style, ContentPresenter.ForegroundProperty, "color-text-on-accent");
             SetDynamic(style, ContentPresenter.BorderBrushProperty, "color-accent");
@@ -257,14 +259,14 @@ namespace CompiledAvaloniaXaml {
             });
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(primaryButton, ":pointerover"), typeof(ContentPresenter), "PART_ContentPresenter"));
+            style = OpenStyle(InTemplate(Selectors.Class(primaryButton(), ":pointerover"), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-accent-strong");
             SetDynamic(style, ContentPresenter.ForegroundProperty, "color-text-on-accent");
             SetDynamic(style, ContentPresenter.BorderBrushProperty, "color-accent-strong");
             SetDynamic(style, ContentPresenter.BoxShadowProperty, "shadow-primary-button-hover");
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(primaryButton, ":pressed"), typeof(ContentPresenter), "PART_ContentPresenter"));
+            style = OpenStyle(InTemplate(Selectors.Class(primaryButton(), ":pressed"), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-accent-strong");
             SetDynamic(style, ContentPresenter.ForegroundProperty, "color-text-on-accent");
             SetDynamic(style, ContentPresenter.BorderBrushProperty, "color-accent-strong");
@@ -273,13 +275,13 @@ namespace CompiledAvaloniaXaml {
             SetValue(style, ContentPresenter.BoxShadowProperty, BoxShadows.Parse("0 0 0 0 Transparent"));
             CloseStyle(style);
 
-            style = new Style { Selector = Selectors.Class(primaryButton, ":disabled") };
+            style = new Style { Selector = Selectors.Class(primaryButton(), ":disabled") };
             // Opacity is reset to 1 so the disabled look comes only from the muted colours below,
             // not also from a dimmed button.
             SetValue(style, Visual.OpacityProperty, 1d);
             styles.Add(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(primaryButton, ":disabled"), typeof(ContentPresenter), "PART_ContentPresenter"));
+            style = OpenStyle(InTemplate(Selectors.Class(primaryButton(), ":disabled"), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-border");
             SetDynamic(style, ContentPresenter.ForegroundProperty, "color-text-muted");
             SetDynamic(style, ContentPresenter.BorderBrushProperty, "color-border");
@@ -287,8 +289,8 @@ namespace CompiledAvaloniaXaml {
             CloseStyle(style);
 
             // Navigation button
-            var navButton = Selectors.Class(Of(typeof(Button)), "btn-nav");
-            style = OpenStyle(InTemplate(navButton, typeof(ContentPresenter), "PART_ContentPresenter"));
+            Selector navButton() => Selectors.Class(Of(typeof(Button)), "btn-nav");
+            style = OpenStyle(InTemplate(navButton(), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-surface");
             SetDynamic(style, ContentPresenter.ForegroundProperty, "color-text-secondary");
             SetDynamic(style, ContentPresenter.BorderBrushProperty, "color-border");
@@ -305,17 +307,17 @@ namespace CompiledAvaloniaXaml {
 
             // The icon colour is set on the PathIcon itself. The presenter's foreground alone does
             // not recolour an icon that has its own style.
-            style = OpenStyle(Selectors.OfType(Selectors.Descendant(navButton), typeof(PathIcon)));
+            style = OpenStyle(Selectors.OfType(Selectors.Descendant(navButton()), typeof(PathIcon)));
             SetDynamic(style, TemplatedControl.ForegroundProperty, "color-text-secondary");
             CloseStyle(style);
 
             // Placed after the normal icon style so the muted colour wins when the button is
             // disabled.
-            style = OpenStyle(Selectors.OfType(Selectors.Descendant(Selectors.Class(navButton, ":disabled")), typeof(PathIcon)));
+            style = OpenStyle(Selectors.OfType(Selectors.Descendant(Selectors.Class(navButton(), ":disabled")), typeof(PathIcon)));
             SetDynamic(style, TemplatedControl.ForegroundProperty, "color-text-muted");
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(navButton, ":pointerover"), typeof(ContentPresenter), "PART_ContentPresenter"));
+            style = OpenStyle(InTemplate(Selectors.Class(navButton(), ":pointerover"), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-surface-muted");
             SetDynamic(style, ContentPresenter.ForegroundProperty, "color-text");
             SetDynamic(style, ContentPresenter.BorderBrushProperty, "color-border-strong");
@@ -323,7 +325,7 @@ namespace CompiledAvaloniaXaml {
 
             // No pressed foreground is set, so the foreground from :pointerover still applies
             // while both states are active.
-            style = OpenStyle(InTemplate(Selectors.Class(navButton, ":pressed"), typeof(ContentPresenter), "PART_ContentPresenter"));
+            style = OpenStyle(InTemplate(Selectors.Class(navButton(), ":pressed"), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-surface-strong");
             SetDynamic(style, ContentPresenter.BorderBrushProperty, "color-text-muted");
             CloseStyle(style);
@@ -371,8 +373,8 @@ namespace CompiledAvaloniaXaml {
             SetValue(style, Border.CornerRadiusProperty, new CornerRadius(12, 12, 12, 12));
             CloseStyle(style);
 
-            var chip = Selectors.Class(Of(typeof(Border)), "chip");
-            style = new Style { Selector = chip };
+            Selector chip() => Selectors.Class(Of(typeof(Border)), "chip()");
+            style = new Style { Selector = chip() };
             SetValue(style, Border.CornerRadiusProperty, new CornerRadius(12, 12, 12, 12));
             SetValue(style, Decorator.PaddingProperty, new Thickness(12, 4, 12, 4));
             SetValue(style, Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center);
@@ -380,7 +382,7 @@ namespace CompiledAvaloniaXaml {
 
             // Sets the text size and weight for every TextBlock inside a chip, however deeply
             // nested.
-            style = new Style { Selector = Selectors.OfType(Selectors.Descendant(chip), typeof(TextBlock)) };
+            style = new Style { Selector = Selectors.OfType(Selectors.Descendant(chip()), typeof(TextBlock)) };
             SetValue(style, TextBlock.FontSizeProperty, 12d);
             SetValue(style, TextBlock.FontWeightProperty, FontWeight.SemiBold);
             styles.Add(style);
@@ -393,8 +395,8 @@ namespace CompiledAvaloniaXaml {
             styles.Add(style);
 
             // Secondary button
-            var secondaryButton = Selectors.Class(Of(typeof(Button)), "btn-secondary");
-            style = OpenStyle(InTemplate(secondaryButton, typeof(ContentPresenter), "PART_ContentPresenter"));
+            Selector secondaryButton() => Selectors.Class(Of(typeof(Button)), "btn-secondary");
+            style = OpenStyle(InTemplate(secondaryButton(), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-accent-subtle");
             SetDynamic(style, ContentPresenter.ForegroundProperty, "color-accent");
             SetDynamic(style, ContentPresenter.BorderBrushProperty, "color-accent-subtle");
@@ -408,18 +410,18 @@ namespace CompiledAvaloniaXaml {
             });
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(secondaryButton, ":pointerover"), typeof(ContentPresenter), "PART_ContentPresenter"));
+            style = OpenStyle(InTemplate(Selectors.Class(secondaryButton(), ":pointerover"), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-accent-subtle");
             SetDynamic(style, ContentPresenter.BorderBrushProperty, "color-accent");
             SetDynamic(style, ContentPresenter.ForegroundProperty, "color-accent-strong");
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(secondaryButton, ":pressed"), typeof(ContentPresenter), "PART_ContentPresenter"));
+            style = OpenStyle(InTemplate(Selectors.Class(secondaryButton(), ":pressed"), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-accent-subtle");
             SetDynamic(style, ContentPresenter.ForegroundProperty, "color-accent-strong");
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(secondaryButton, ":disabled"), typeof(ContentPresenter), "PART_ContentPresenter"));
+            style = OpenStyle(InTemplate(Selectors.Class(secondaryButton(), ":disabled"), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "color-surface-strong");
             SetDynamic(style, ContentPresenter.BorderBrushProperty, "color-border");
             SetDynamic(style, ContentPresenter.ForegroundProperty, "color-text-muted");
@@ -438,9 +440,9 @@ namespace CompiledAvaloniaXaml {
             CloseStyle(style);
 
             // Tab bar scroll arrows
-            var scrollArrow = Selectors.Class(Of(typeof(Button)), "tabbar-scroll-arrow");
+            Selector scrollArrow() => Selectors.Class(Of(typeof(Button)), "tabbar-scroll-arrow");
             // Sized to 24x24 with a 12px radius, so the arrow is drawn as a circle.
-            style = new Style { Selector = scrollArrow };
+            style = new Style { Selector = scrollArrow() };
             SetValue(style, Layoutable.WidthProperty, 24d);
             SetValue(style, Layoutable.HeightProperty, 24d);
             SetValue(style, TemplatedControl.PaddingProperty, new Thickness(0, 0, 0, 0));
@@ -454,11 +456,11 @@ namespace CompiledAvaloniaXaml {
             SetValue(style, InputElement.CursorProperty, new Cursor(StandardCursorType.Hand));
             styles.Add(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(scrollArrow, ":pointerover"), typeof(ContentPresenter), "PART_ContentPresenter"));
+            style = OpenStyle(InTemplate(Selectors.Class(scrollArrow(), ":pointerover"), typeof(ContentPresenter), "PART_ContentPresenter"));
             SetDynamic(style, ContentPresenter.BackgroundProperty, "brush-tabstrip-hover");
             CloseStyle(style);
 
-            style = new Style { Selector = Selectors.Class(scrollArrow, ":disabled") };
+            style = new Style { Selector = Selectors.Class(scrollArrow(), ":disabled") };
             // Disabled arrows, meaning there is nowhere left to scroll, stay in the layout but are
             // drawn at 35% opacity.
             SetValue(style, Visual.OpacityProperty, 0.35);
@@ -475,8 +477,8 @@ namespace CompiledAvaloniaXaml {
             CloseStyle(style);
 
             // Tab items
-            var tabItem = Of(typeof(TabItem));
-            style = OpenStyle(tabItem);
+            Selector tabItem() => Of(typeof(TabItem));
+            style = OpenStyle(tabItem());
             SetValue(style, TemplatedControl.FontSizeProperty, 14d);
             SetValue(style, TemplatedControl.FontWeightProperty, FontWeight.Medium);
             SetDynamic(style, TemplatedControl.ForegroundProperty, "color-text-secondary");
@@ -487,35 +489,35 @@ namespace CompiledAvaloniaXaml {
             SetTemplate(style, (nint)(delegate*<IServiceProvider, object>)&TemplateBuilderClosure.Build_2);
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(tabItem, ":pointerover"), typeof(Border), "TabPill"));
+            style = OpenStyle(InTemplate(Selectors.Class(tabItem(), ":pointerover"), typeof(Border), "TabPill"));
             SetDynamic(style, Border.BackgroundProperty, "brush-tabstrip-hover");
             CloseStyle(style);
 
             // The foreground is set on the TabItem, not on the pill, so the header text inherits
             // the colour.
-            style = OpenStyle(Selectors.Class(tabItem, ":pointerover"));
+            style = OpenStyle(Selectors.Class(tabItem(), ":pointerover"));
             SetDynamic(style, TemplatedControl.ForegroundProperty, "color-text");
             CloseStyle(style);
 
             // Placed after :pointerover so a selected tab keeps the accent colour while hovered.
-            style = OpenStyle(Selectors.Class(tabItem, ":selected"));
+            style = OpenStyle(Selectors.Class(tabItem(), ":selected"));
             SetDynamic(style, TemplatedControl.ForegroundProperty, "color-accent");
             SetValue(style, TemplatedControl.FontWeightProperty, FontWeight.SemiBold);
             CloseStyle(style);
 
-            style = OpenStyle(InTemplate(Selectors.Class(tabItem, ":selected"), typeof(Border), "TabPill"));
+            style = OpenStyle(InTemplate(Selectors.Class(tabItem(), ":selected"), typeof(Border), "TabPill"));
             SetDynamic(style, Border.BackgroundProperty, "color-surface");
             // Only the top corners are rounded, so the selected tab joins the panel below it.
             SetValue(style, Border.CornerRadiusProperty, new CornerRadius(18, 18, 0, 0));
             CloseStyle(style);
 
-            style = new Style { Selector = InTemplate(Selectors.Class(tabItem, ":selected"), typeof(Path), "TabFlareLeft") };
+            style = new Style { Selector = InTemplate(Selectors.Class(tabItem(), ":selected"), typeof(Path), "TabFlareLeft") };
             // The flares are shown only while the tab is selected. Their hidden default comes from
             // the tab template.
             SetValue(style, Visual.IsVisibleProperty, true);
             styles.Add(style);
 
-            style = new Style { Selector = InTemplate(Selectors.Class(tabItem, ":selected"), typeof(Path), "TabFlareRight") };
+            style = new Style { Selector = InTemplate(Selectors.Class(tabItem(), ":selected"), typeof(Path), "TabFlareRight") };
             SetValue(style, Visual.IsVisibleProperty, true);
             styles.Add(style);
 
@@ -532,8 +534,8 @@ namespace CompiledAvaloniaXaml {
             styles.Add(style);
 
             // Compact scroll bars
-            var compactScrollBar = Selectors.OfType(Selectors.Template(Selectors.Class(Of(typeof(ScrollViewer)), "compact-scroll")), typeof(ScrollBar));
-            style = new Style { Selector = compactScrollBar };
+            Selector compactScrollBar() => Selectors.OfType(Selectors.Template(Selectors.Class(Of(typeof(ScrollViewer)), "compact-scroll")), typeof(ScrollBar));
+            style = new Style { Selector = compactScrollBar() };
             SetValue(style, TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(transparentWhite));
             // Width and height are both 10 here. The orientation styles below set the same value
             // again for the dimension that matters.
@@ -544,16 +546,16 @@ namespace CompiledAvaloniaXaml {
             SetTemplateDirect(style, (nint)(delegate*<IServiceProvider, object>)&TemplateBuilderClosure.Build_3);
             styles.Add(style);
 
-            style = new Style { Selector = Selectors.Class(compactScrollBar, ":vertical") };
+            style = new Style { Selector = Selectors.Class(compactScrollBar(), ":vertical") };
             SetValue(style, Layoutable.WidthProperty, 10d);
             styles.Add(style);
 
-            style = new Style { Selector = Selectors.Class(compactScrollBar, ":horizontal") };
+            style = new Style { Selector = Selectors.Class(compactScrollBar(), ":horizontal") };
             SetValue(style, Layoutable.HeightProperty, 10d);
             styles.Add(style);
 
-            var compactThumb = Selectors.Class(Of(typeof(Thumb)), "compact-scroll-thumb");
-            style = OpenStyle(compactThumb);
+            Selector compactThumb() => Selectors.Class(Of(typeof(Thumb)), "compact-scroll-thumb");
+            style = OpenStyle(compactThumb());
             SetDynamic(style, TemplatedControl.BackgroundProperty, "color-border-strong");
             SetValue(style, TemplatedControl.CornerRadiusProperty, new CornerRadius(4, 4, 4, 4));
             // The 2px margin on a 10px bar leaves a 6px thumb.
@@ -564,32 +566,32 @@ namespace CompiledAvaloniaXaml {
             });
             CloseStyle(style);
 
-            style = OpenStyle(Selectors.Class(compactThumb, ":pointerover"));
+            style = OpenStyle(Selectors.Class(compactThumb(), ":pointerover"));
             SetDynamic(style, TemplatedControl.BackgroundProperty, "color-text-muted");
             CloseStyle(style);
 
-            style = OpenStyle(Selectors.Class(compactThumb, ":pressed"));
+            style = OpenStyle(Selectors.Class(compactThumb(), ":pressed"));
             SetDynamic(style, TemplatedControl.BackgroundProperty, "color-text-secondary");
             CloseStyle(style);
 
             // Tab bar scroll bars
-            var tabBarScrollBar = Selectors.OfType(Selectors.Template(Selectors.Class(Of(typeof(ScrollViewer)), "tabbar-scroll")), typeof(ScrollBar));
-            style = new Style { Selector = tabBarScrollBar };
+            Selector tabBarScrollBar() => Selectors.OfType(Selectors.Template(Selectors.Class(Of(typeof(ScrollViewer)), "tabbar-scroll")), typeof(ScrollBar));
+            style = new Style { Selector = tabBarScrollBar() };
             // The tab bar scrollbar is 4px thick, so it takes almost no space under the tabs.
             SetValue(style, TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(transparentWhite));
             SetTemplateDirect(style, (nint)(delegate*<IServiceProvider, object>)&TemplateBuilderClosure.Build_4);
             styles.Add(style);
 
-            style = new Style { Selector = Selectors.Class(tabBarScrollBar, ":horizontal") };
+            style = new Style { Selector = Selectors.Class(tabBarScrollBar(), ":horizontal") };
             SetValue(style, Layoutable.HeightProperty, 4d);
             styles.Add(style);
 
-            style = new Style { Selector = Selectors.Class(tabBarScrollBar, ":vertical") };
+            style = new Style { Selector = Selectors.Class(tabBarScrollBar(), ":vertical") };
             SetValue(style, Layoutable.WidthProperty, 4d);
             styles.Add(style);
 
-            var tabBarThumb = Selectors.Class(Of(typeof(Thumb)), "tabbar-scroll-thumb");
-            style = OpenStyle(tabBarThumb);
+            Selector tabBarThumb() => Selectors.Class(Of(typeof(Thumb)), "tabbar-scroll-thumb");
+            style = OpenStyle(tabBarThumb());
             SetDynamic(style, TemplatedControl.BackgroundProperty, "color-border-strong");
             SetValue(style, TemplatedControl.CornerRadiusProperty, new CornerRadius(2, 2, 2, 2));
             SetValue(style, Layoutable.MarginProperty, new Thickness(1, 1, 1, 1));
@@ -605,11 +607,11 @@ namespace CompiledAvaloniaXaml {
 
             // Hovering the bar lowers the thumb's opacity from 0.9 to 0.7. Pressing sets it to 1,
             // and because the pressed style is added later it wins over the hover.
-            style = new Style { Selector = Selectors.Class(Selectors.OfType(Selectors.Template(Selectors.Class(tabBarScrollBar, ":pointerover")), typeof(Thumb)), "tabbar-scroll-thumb") };
+            style = new Style { Selector = Selectors.Class(Selectors.OfType(Selectors.Template(Selectors.Class(tabBarScrollBar(), ":pointerover")), typeof(Thumb)), "tabbar-scroll-thumb") };
             SetValue(style, Visual.OpacityProperty, 0.7);
             styles.Add(style);
 
-            style = OpenStyle(Selectors.Class(tabBarThumb, ":pressed"));
+            style = OpenStyle(Selectors.Class(tabBarThumb(), ":pressed"));
             SetValue(style, Visual.OpacityProperty, 1d);
             SetDynamic(style, TemplatedControl.BackgroundProperty, "color-text-secondary");
             CloseStyle(style);
