@@ -25,4 +25,16 @@ public static class ThemeManager
         else if (saved == ThemeVariant.Light.Key.ToString())
             Application.Current.RequestedThemeVariant = ThemeVariant.Light;
     }
+
+    public static bool IsDark => Application.Current?.ActualThemeVariant == ThemeVariant.Dark;
+
+    /// <summary>The header's Light/Dark switch: applies the theme now and saves it for the next start.</summary>
+    public static void SetTheme(ThemeVariant variant)
+    {
+        if (Application.Current is null)
+            return;
+        Application.Current.RequestedThemeVariant = variant;
+        Directory.CreateDirectory(Path.GetDirectoryName(SettingPath)!);
+        File.WriteAllText(SettingPath, variant.Key.ToString());
+    }
 }
