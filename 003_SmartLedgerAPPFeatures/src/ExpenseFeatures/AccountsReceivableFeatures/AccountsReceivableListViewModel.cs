@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Domain.Features.ExpenseFeatures.AccountsReceivableFeatures;
 using SmartLedgerAPP.Features.Reusable.DataList;
-using SmartLedgerAPP.Features.Reusable.PreviewPdfDialogFeature;
 using SmartLedgerAPP.Services;
 using SmartLedgerAPP.ViewModels;
 using Avalonia.Controls.ApplicationLifetimes;

@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using System.ComponentModel.DataAnnotations;
 using Domain.Features.ExpenseFeatures.ExpenseTypeFeatures;
 using SmartLedgerAPP.Features.Reusable;
