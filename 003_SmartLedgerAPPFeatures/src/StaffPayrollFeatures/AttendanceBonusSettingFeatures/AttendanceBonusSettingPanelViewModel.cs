@@ -16,6 +16,9 @@ using System.Threading.Tasks;
 
 namespace SmartLedgerAPP.Features.StaffPayrollFeatures.AttendanceBonusSettingFeatures
 {
+    // Message that asks the rule panel to reload its rules
+    public record RefreshAttendanceBonusSettingsMessage;
+
     public partial class AttendanceBonusSettingPanelViewModel : ViewModelBase, IRecipient<RefreshAttendanceBonusSettingsMessage>
     {
         private readonly ApiService _apiService;
@@ -88,8 +91,8 @@ namespace SmartLedgerAPP.Features.StaffPayrollFeatures.AttendanceBonusSettingFea
                 // throws. IsEmpty is computed last, once Rules has its final contents.
                 IsLoading = false;
                 EmptyMessage = ListStateMessages.For(
-                    hasError: !string.IsNullOrEmpty(ErrorMessage),
-                    entityDisplayName: null);
+                    loadFailed: !string.IsNullOrEmpty(ErrorMessage),
+                    appliedSearch: null);
                 IsEmpty = Rules.Count == 0;
             }
         }

@@ -11,6 +11,12 @@ public partial class AttendanceCellViewModel : ObservableObject
     public bool IsInSelectedMonth { get; }
     public bool IsBeforeJoin { get; }
 
+    /// <summary>A day before joining shows no mark in the weekly grid.</summary>
+    public bool IsHidden => IsBeforeJoin;
+
+    /// <summary>A day outside the viewed month is drawn faint in the weekly grid.</summary>
+    public bool IsDimmed => !IsInSelectedMonth;
+
     public AttendanceCellViewModel(
         DateOnly date, 
         string status, 

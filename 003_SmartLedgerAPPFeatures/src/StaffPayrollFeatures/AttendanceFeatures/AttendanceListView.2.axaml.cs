@@ -19,7 +19,21 @@ public partial class AttendanceListView : UserControl
     private const int DayColumnCount = 7;
     private const int FirstDayColumn = 3;
 
-    public AttendanceListView() => InitializeComponent();
+    /// <summary>
+    /// There is no markup: the tree is built in code, with a build context whose parent is this
+    /// view, so the row builders find the converters registered in its resources.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        var context = new CompiledAvaloniaXaml.StyleBuildContext.Context<AttendanceListView>(
+            null, new object[] { CompiledAvaloniaXaml.StyleBuildContext.Singleton },
+            "avares://SmartLedgerAPP/StaffPayrollFeatures/AttendanceFeatures/AttendanceListView.axaml")
+        {
+            RootObject = this
+        };
+        context.PushParent(this);
+        PopulateFromXaml(context, this);
+    }
 
     private static void PopulateFromXaml(IServiceProvider serviceProvider, AttendanceListView view)
     {
@@ -34,11 +48,11 @@ public partial class AttendanceListView : UserControl
 
         // The converters are registered as deferred entries, so each one is only built the first
         // time it is looked up.
-        view.Resources.AddDeferred("StatusToIconConverter", XamlBuildClosures.Build_1);
-        view.Resources.AddDeferred("StatusToColorConverter", XamlBuildClosures.Build_2);
-        view.Resources.AddDeferred("BoolToBonusBrushConverter", XamlBuildClosures.Build_3);
-        view.Resources.AddDeferred("BoolToBonusIconConverter", XamlBuildClosures.Build_4);
-        view.Resources.AddDeferred("DimOpacityConverter", XamlBuildClosures.Build_5);
+        ((ResourceDictionary)view.Resources).AddDeferred("StatusToIconConverter", XamlBuildClosures.BuildStatusIconConverter);
+        ((ResourceDictionary)view.Resources).AddDeferred("StatusToColorConverter", XamlBuildClosures.BuildStatusColorConverter);
+        ((ResourceDictionary)view.Resources).AddDeferred("BoolToBonusBrushConverter", XamlBuildClosures.BuildBonusBrushConverter);
+        ((ResourceDictionary)view.Resources).AddDeferred("BoolToBonusIconConverter", XamlBuildClosures.BuildBonusIconConverter);
+        ((ResourceDictionary)view.Resources).AddDeferred("DimOpacityConverter", XamlBuildClosures.BuildDimOpacityConverter);
 
         var root = new Grid { RowDefinitions = new RowDefinitions("Auto,Auto,*") };
         view.Content = root;
@@ -95,7 +109,7 @@ public partial class AttendanceListView : UserControl
         // SelectedWeek. The navigation buttons and the picker both drive the same property.
         weekPicker.Bind(ComboBox.SelectedItemProperty, new Binding("SelectedWeek") { Mode = BindingMode.TwoWay });
         weekPicker.ItemTemplate = new FuncDataTemplate<WeekRangeOption>(
-            (_, _) => (Control)XamlBuildClosures.Build_6(serviceProvider));
+            (_, _) => (Control)XamlBuildClosures.BuildBoundTextBlock(serviceProvider));
         weekNav.Children.Add(weekPicker);
 
         weekNav.Children.Add(CreateNavButton(view, "NextWeekCommand", "IconChevronRight", false));

@@ -1,24 +1,17 @@
 using System;
 using Avalonia.Controls;
 using Avalonia.Data;
-using Shared.RequestFeaturess.RequestDTOs;
 using SmartLedgerAPP.Helpers;
 
 namespace SmartLedgerAPP.Features.StaffPayrollFeatures.AttendanceFeatures
 {
     public partial class AttendanceListView : UserControl
     {
-        public AttendanceListView()
-        {
-            // Loads the markup; named controls and resources exist only after this call returns.
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Each builder ignores the service provider and creates a new instance on every call, so
         /// no converter or TextBlock is shared between uses.
         /// </summary>
-        private static class XamlBuildClosures
+        private partial class XamlBuildClosures
         {
             public static object BuildStatusIconConverter(IServiceProvider serviceProvider)
             {

@@ -11,11 +11,6 @@ namespace SmartLedgerAPP.Features.StaffPayrollFeatures.AttendanceFeatures;
 
 public partial class AttendanceListView : UserControl
 {
-    public AttendanceListView()
-    {
-        InitializeComponent();
-    }
-
     private partial class XamlBuildClosures
     {
         private const int DayCount = 7;

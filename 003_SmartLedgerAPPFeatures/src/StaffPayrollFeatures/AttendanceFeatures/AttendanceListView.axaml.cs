@@ -8,7 +8,7 @@ namespace SmartLedgerAPP.Features.StaffPayrollFeatures.AttendanceFeatures
     {
         public AttendanceListView()
         {
-            // Loads the markup layout; it must run before any child control is used.
+            // Builds the layout (in code, see the .2 part); it must run before any child control is used.
             InitializeComponent();
         }
     }

@@ -41,7 +41,7 @@ public partial class FillAttendanceView : Window
                 HorizontalAlignment = HorizontalAlignment.Center
             };
             Grid.SetColumn(code, 0);
-            code.Bind(TextBlock.TextProperty, new Binding("EmployeeCode"));
+            code.Bind(TextBlock.TextProperty, new Binding("StaffCode"));
             code.Bind(TextBlock.ForegroundProperty, code.GetResourceObservable("color-text"));
             grid.Children.Add(code);
 
@@ -54,16 +54,16 @@ public partial class FillAttendanceView : Window
             grid.Children.Add(details);
 
             var name = new TextBlock();
-            name.Bind(TextBlock.TextProperty, new Binding("EmployeeName"));
+            name.Bind(TextBlock.TextProperty, new Binding("StaffName"));
             name.Bind(TextBlock.ForegroundProperty, name.GetResourceObservable("color-text"));
             details.Children.Add(name);
 
             var position = new TextBlock { FontSize = 11 };
-            position.Bind(TextBlock.TextProperty, new Binding("Position"));
+            position.Bind(TextBlock.TextProperty, new Binding("JoinCaption"));
             position.Bind(TextBlock.ForegroundProperty, position.GetResourceObservable("color-accent"));
-            // The subtitle is hidden when Position is null or empty, so rows without one don't
+            // The subtitle is hidden when JoinCaption is null or empty, so rows without one don't
             // keep a blank line.
-            position.Bind(Visual.IsVisibleProperty, new Binding("Position")
+            position.Bind(Visual.IsVisibleProperty, new Binding("JoinCaption")
             {
                 Converter = StringConverters.IsNotNullOrEmpty
             });
@@ -76,9 +76,9 @@ public partial class FillAttendanceView : Window
                 HorizontalAlignment = HorizontalAlignment.Left
             };
             paidBadge.Bind(Border.BackgroundProperty, paidBadge.GetResourceObservable("color-success-subtle"));
-            // The badge shows only while IsSalaryPaid is true; its text is fixed.
-            paidBadge.Bind(Visual.IsVisibleProperty, new Binding("IsSalaryPaid"));
-            paidBadge.Bind(ToolTip.TipProperty, new Binding("SalaryPaidTooltip"));
+            // The badge shows only while IsPayrollPaid is true; its text is fixed.
+            paidBadge.Bind(Visual.IsVisibleProperty, new Binding("IsPayrollPaid"));
+            paidBadge.Bind(ToolTip.TipProperty, new Binding("PaidTooltip"));
             details.Children.Add(paidBadge);
 
             var paidText = new TextBlock
@@ -118,7 +118,7 @@ public partial class FillAttendanceView : Window
             // day 6 in column 8, the last of the nine column widths.
             Grid.SetColumn(button, FirstDayColumn + dayIndex);
 
-            button.Bind(Button.CommandProperty, new Binding("ToggleDayCommand"));
+            button.Bind(Button.CommandProperty, new Binding("ToggleCellCommand"));
             // The command gets the whole day item, not the index, so the row command can read that
             // day's state directly.
             button.Bind(Button.CommandParameterProperty, new Binding(dayPath));
@@ -128,7 +128,7 @@ public partial class FillAttendanceView : Window
             // Adds the "before-join" style class while the day is before joining and removes it
             // otherwise.
             button.BindClass("before-join", new Binding($"{dayPath}.IsBeforeJoin"), null!);
-            button.Bind(ToolTip.TipProperty, new Binding($"{dayPath}.Tooltip"));
+            button.Bind(ToolTip.TipProperty, new Binding($"{dayPath}.LockReason"));
             button.Bind(TemplatedControl.BackgroundProperty, StatusBinding(serviceProvider, dayPath, "CellBackgroundConverter"));
             button.Bind(TemplatedControl.BorderBrushProperty, StatusBinding(serviceProvider, dayPath, "CellBorderConverter"));
 
@@ -143,11 +143,11 @@ public partial class FillAttendanceView : Window
         }
 
         /// <summary>
-        /// The four cell visuals all bind to Status and differ only in the converter looked up by
+        /// The four cell visuals all bind to VisualState and differ only in the converter looked up by
         /// resource key.
         /// </summary>
         private static Binding StatusBinding(IServiceProvider serviceProvider, string dayPath, string converterKey) =>
-            new($"{dayPath}.Status")
+            new($"{dayPath}.VisualState")
             {
                 Converter = (IValueConverter?)new StaticResourceExtension(converterKey).ProvideValue(serviceProvider)
             };

@@ -8,6 +8,7 @@ public partial class FillAttendanceView : Window
     public FillAttendanceView()
     {
         InitializeComponent();
+        UseCodeBuiltRows();
     }
     protected override void OnDataContextChanged(EventArgs e)
     {

@@ -290,9 +290,9 @@ public partial class FillAttendanceViewModel : ViewModelBase
                     {
                         var cell = new FillAttendanceCellViewModel(
                             date: dayResp.AttendanceDate,
-                            initialStatus: dayResp.Status,
-                            isReadOnly: dayResp.AttendanceDate > today,
-                            joinDateForLock: srvRow.JoinDate);
+                            savedStatus: dayResp.Status,
+                            isFutureDate: dayResp.AttendanceDate > today,
+                            joinDate: srvRow.JoinDate);
                         rowVm.Days.Add(cell);
                     }
 
@@ -313,7 +313,7 @@ public partial class FillAttendanceViewModel : ViewModelBase
             IsLoading = false;
             // This runs after ErrorMessage is final, so the empty-state text reflects whether this
             // load failed.
-            EmptyMessage = ListStateMessages.For(hasError: !string.IsNullOrEmpty(ErrorMessage));
+            EmptyMessage = ListStateMessages.For(loadFailed: !string.IsNullOrEmpty(ErrorMessage));
             IsEmpty = Rows.Count == 0;
         }
     }

@@ -91,7 +91,7 @@ public partial class StaffAttendanceDetailViewModel : ViewModelBase
 
                 Days.Clear();
                 foreach (var day in d.Days)
-                    Days.Add(new AttendanceCellViewModel(day.AttendanceDate, day.Status, canEdit: true, day.IsBeforeJoin));
+                    Days.Add(new AttendanceCellViewModel(day.AttendanceDate, day.Status, isInSelectedMonth: true, day.IsBeforeJoin));
 
                 // Must run after Days is refilled, because the grid is built from Days.
                 BuildCalendar(d.PeriodStart);

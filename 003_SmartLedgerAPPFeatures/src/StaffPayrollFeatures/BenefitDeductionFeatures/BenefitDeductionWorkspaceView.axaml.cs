@@ -8,6 +8,9 @@ public partial class BenefitDeductionWorkspaceView : Window
     public BenefitDeductionWorkspaceView()
     {
         InitializeComponent();
+        // Each line row is built in code (BuildView, in the .2 part).
+        LinesList.ItemTemplate = new Avalonia.Controls.Templates.FuncDataTemplate<
+            Domain.Features.StaffPayrollFeatures.StaffBenefitDeductionFeatures.StaffBenefitDeductionLineResponseModel>((_, _) => BuildView());
 
         WindowState = WindowState.Normal;
     }

@@ -154,23 +154,23 @@ public partial class SalaryPayoutDetailView : Window
             FontWeight = FontWeight.Bold,
             TextTrimming = TextTrimming.CharacterEllipsis
         };
-        name.Bind(TextBlock.TextProperty, new Binding("EmployeeName"));
+        name.Bind(TextBlock.TextProperty, new Binding("StaffName"));
         BindResource(name, TextBlock.ForegroundProperty, "color-text");
         titles.Children.Add(name);
 
         var period = new TextBlock { FontSize = 12 };
-        period.Bind(TextBlock.TextProperty, new Binding("PeriodLabel"));
+        period.Bind(TextBlock.TextProperty, new Binding("PayrollMonthLabel"));
         BindResource(period, TextBlock.ForegroundProperty, "color-text-secondary");
         titles.Children.Add(period);
 
         grid.Children.Add(titles);
 
         // All three chips share one Panel cell and overlap. Only one should be visible at a time,
-        // so this relies on IsPending, IsCalculated and IsPaid being mutually exclusive. If two
+        // so this relies on IsNotCalculated, IsCalculated and IsPaid being mutually exclusive. If two
         // were true together, the chips would draw on top of each other.
         var chips = new Panel();
         Grid.SetColumn(chips, 1);
-        chips.Children.Add(CreateStatusChip("color-surface-strong", "IsPending", "color-text-secondary"));
+        chips.Children.Add(CreateStatusChip("color-surface-strong", "IsNotCalculated", "color-text-secondary"));
         chips.Children.Add(CreateStatusChip("color-accent-subtle", "IsCalculated", "color-accent-strong"));
         chips.Children.Add(CreateStatusChip("color-success-subtle", "IsPaid", "color-success"));
         grid.Children.Add(chips);
@@ -220,15 +220,15 @@ public partial class SalaryPayoutDetailView : Window
         totalPanel.Children.Add(totalLabel);
 
         var totalAmount = new TextBlock { FontSize = 26, FontWeight = FontWeight.Bold };
-        // NetPay appears twice, here and in the breakdown totals, with the same "{0:N0} MMK"
+        // NetPayable appears twice, here and in the breakdown totals, with the same "{0:N0} MMK"
         // format. For example, 1250000 shows as "1,250,000 MMK" under a culture that groups by
         // thousands. Keep both formats in step.
-        totalAmount.Bind(TextBlock.TextProperty, new Binding("NetPay") { StringFormat = "{0:N0} MMK" });
+        totalAmount.Bind(TextBlock.TextProperty, new Binding("NetPayable") { StringFormat = "{0:N0} MMK" });
         BindResource(totalAmount, TextBlock.ForegroundProperty, "color-text");
         totalPanel.Children.Add(totalAmount);
 
         var totalPeriod = new TextBlock { FontSize = 12 };
-        totalPeriod.Bind(TextBlock.TextProperty, new Binding("PeriodLabel") { StringFormat = "{0} လစာ" });
+        totalPeriod.Bind(TextBlock.TextProperty, new Binding("PayrollMonthLabel") { StringFormat = "{0} လစာ" });
         BindResource(totalPeriod, TextBlock.ForegroundProperty, "color-text-secondary");
         totalPanel.Children.Add(totalPeriod);
 
@@ -254,9 +254,9 @@ public partial class SalaryPayoutDetailView : Window
             Padding = new Thickness(12, 10, 12, 10)
         };
         BindResource(noSalary, Border.BackgroundProperty, "color-danger-subtle");
-        // The "!" prefix negates the bound value, so the notice shows only while HasSalarySetup is
+        // The "!" prefix negates the bound value, so the notice shows only while HasJobHistory is
         // false.
-        noSalary.Bind(IsVisibleProperty, new Binding("!HasSalarySetup"));
+        noSalary.Bind(IsVisibleProperty, new Binding("!HasJobHistory"));
         var noSalaryText = new TextBlock
         {
             Text = "ဤဝန်ထမ်းအတွက် ယခုလ လစာ မသတ်မှတ်ရသေးပါ။ 'လစာ စီမံခြင်း' တွင် လစာ သတ်မှတ်ပြီးမှ တွက်ချက်ပါ။",
@@ -288,22 +288,22 @@ public partial class SalaryPayoutDetailView : Window
         titleRow.Children.Add(title);
 
         // The bonus and no-bonus chips sit in the same grid cell and are bound to
-        // HasAttendanceBonus and its negation, so exactly one of them is visible.
-        var bonusChip = CreateTextChip("color-success-subtle", "HasAttendanceBonus", "✓ ရက်မှန်ကြေး ရရှိ", "color-success");
+        // AttendanceBonusApplied and its negation, so exactly one of them is visible.
+        var bonusChip = CreateTextChip("color-success-subtle", "AttendanceBonusApplied", "✓ ရက်မှန်ကြေး ရရှိ", "color-success");
         Grid.SetColumn(bonusChip, 1);
         titleRow.Children.Add(bonusChip);
 
-        var noBonusChip = CreateTextChip("color-surface-strong", "!HasAttendanceBonus", "ရက်မှန်ကြေး မရရှိ", "color-text-secondary");
+        var noBonusChip = CreateTextChip("color-surface-strong", "!AttendanceBonusApplied", "ရက်မှန်ကြေး မရရှိ", "color-text-secondary");
         Grid.SetColumn(noBonusChip, 1);
         titleRow.Children.Add(noBonusChip);
 
         panel.Children.Add(titleRow);
 
         var counts = new Grid { ColumnDefinitions = new ColumnDefinitions("*,*") };
-        var absent = CreateCountBlock("ပျက်ရက်", "AbsentDays");
+        var absent = CreateCountBlock("ပျက်ရက်", "TotalAbsentDays");
         Grid.SetColumn(absent, 0);
         counts.Children.Add(absent);
-        var approved = CreateCountBlock("ခွင့်ပြု ပျက်ရက်", "ApprovedAbsentDays");
+        var approved = CreateCountBlock("ခွင့်ပြု ပျက်ရက်", "AllowedAbsentDays");
         Grid.SetColumn(approved, 1);
         counts.Children.Add(approved);
         panel.Children.Add(counts);
@@ -327,7 +327,7 @@ public partial class SalaryPayoutDetailView : Window
         // Border and background use the same key, so the one-pixel border blends into the fill and
         // the box keeps its size without showing an outline.
         BindResource(missing, Border.BorderBrushProperty, "color-warning-subtle");
-        missing.Bind(IsVisibleProperty, new Binding("IsAttendanceMissing"));
+        missing.Bind(IsVisibleProperty, new Binding("IsAttendanceNotFilled"));
         var missingText = new TextBlock
         {
             Text = "ယခုလ တက်ရောက်မှု မှတ်တမ်း မဖြည့်ရသေးပါ။ ရက်မှန်ကြေး နှင့် ပျက်ရက်နှုတ်ငွေ ကို မတွက်ရသေးပါ။",
@@ -367,7 +367,7 @@ public partial class SalaryPayoutDetailView : Window
             VerticalAlignment = VerticalAlignment.Center
         };
         Grid.SetColumn(balance, 1);
-        balance.Bind(TextBlock.TextProperty, new Binding("OutstandingAdvanceBalance") { StringFormat = "{0:N0}" });
+        balance.Bind(TextBlock.TextProperty, new Binding("AdvanceOwed") { StringFormat = "{0:N0}" });
         BindResource(balance, TextBlock.ForegroundProperty, "color-warning");
         grid.Children.Add(balance);
 
@@ -412,30 +412,30 @@ public partial class SalaryPayoutDetailView : Window
         // When IsProrated is true, the full base salary is dimmed and the prorated row below it
         // shows the amount that applies.
         baseAmount.BindClass("muted", new Binding("IsProrated"), null!);
-        baseAmount.Bind(TextBlock.TextProperty, new Binding("BaseSalary") { Converter = PayslipConverters.Earning });
+        baseAmount.Bind(TextBlock.TextProperty, new Binding("MonthlySalary") { Converter = PayslipConverters.Earning });
         lines.Children.Add(CreateAmountRow(CreateLineLabel("အခြေခံလစာ"), baseAmount));
 
         var proratedLabel = new TextBlock { TextWrapping = TextWrapping.Wrap };
         proratedLabel.Classes.Add("line-label");
-        proratedLabel.Bind(TextBlock.TextProperty, new Binding("ProratedSalaryLabel"));
+        proratedLabel.Bind(TextBlock.TextProperty, new Binding("ProratedLabel"));
         var proratedAmount = new TextBlock();
         proratedAmount.Classes.Add("amount");
-        proratedAmount.Bind(TextBlock.TextProperty, new Binding("ProratedSalary") { Converter = PayslipConverters.Earning });
+        proratedAmount.Bind(TextBlock.TextProperty, new Binding("BaseSalary") { Converter = PayslipConverters.Earning });
         var proratedRow = CreateAmountRow(proratedLabel, proratedAmount);
         proratedRow.Bind(IsVisibleProperty, new Binding("IsProrated"));
         lines.Children.Add(proratedRow);
 
         // Each caption hides itself when its note is null or empty (see CreateCaption), so lines
         // without an explanation take no extra room.
-        lines.Children.Add(CreateCaption("ProrationNote"));
+        lines.Children.Add(CreateCaption("ProratedCaption"));
 
         lines.Children.Add(CreateAmountRow(CreateLineLabel("ရက်မှန်ကြေး"),
             CreateSignedAmount("AttendanceBonus", "plus", PayslipConverters.Earning)));
-        lines.Children.Add(CreateCaption("AttendanceBonusNote"));
+        lines.Children.Add(CreateCaption("AttendanceBonusCaption"));
 
         lines.Children.Add(CreateAmountRow(CreateLineLabel("အကျိုးခံစားခွင့်"),
-            CreateSignedAmount("Allowances", "plus", PayslipConverters.Earning)));
-        lines.Children.Add(CreateCaption("AllowancesNote"));
+            CreateSignedAmount("TotalBenefits", "plus", PayslipConverters.Earning)));
+        lines.Children.Add(CreateCaption("BenefitsCaption"));
 
         var divider = new Border { Height = 1, Margin = new Thickness(0, 4, 0, 4) };
         BindResource(divider, Border.BackgroundProperty, "color-surface-strong");
@@ -445,15 +445,15 @@ public partial class SalaryPayoutDetailView : Window
 
         lines.Children.Add(CreateAmountRow(CreateLineLabel("ပျက်ရက်နှုတ်ငွေ"),
             CreateSignedAmount("AbsenceDeduction", "minus", PayslipConverters.Deduction)));
-        lines.Children.Add(CreateCaption("AbsenceDeductionNote"));
+        lines.Children.Add(CreateCaption("AbsenceDeductionCaption"));
 
         lines.Children.Add(CreateAmountRow(CreateLineLabel("ဖြတ်တောက်ခြင်း"),
-            CreateSignedAmount("Deductions", "minus", PayslipConverters.Deduction)));
-        lines.Children.Add(CreateCaption("DeductionsNote"));
+            CreateSignedAmount("TotalDeductions", "minus", PayslipConverters.Deduction)));
+        lines.Children.Add(CreateCaption("DeductionsCaption"));
 
         lines.Children.Add(CreateAmountRow(CreateLineLabel("ကြိုတင်ငွေ ပြန်ဆပ်ငွေ"),
-            CreateSignedAmount("AdvanceRepayment", "minus", PayslipConverters.Deduction)));
-        lines.Children.Add(CreateCaption("AdvanceRepaymentNote"));
+            CreateSignedAmount("AdvanceDeduction", "minus", PayslipConverters.Deduction)));
+        lines.Children.Add(CreateCaption("AdvanceDeductionCaption"));
 
         scroll.Content = lines;
         grid.Children.Add(scroll);
@@ -485,7 +485,7 @@ public partial class SalaryPayoutDetailView : Window
             VerticalAlignment = VerticalAlignment.Center
         };
         Grid.SetColumn(netAmount, 1);
-        netAmount.Bind(TextBlock.TextProperty, new Binding("NetPay") { StringFormat = "{0:N0} MMK" });
+        netAmount.Bind(TextBlock.TextProperty, new Binding("NetPayable") { StringFormat = "{0:N0} MMK" });
         BindResource(netAmount, TextBlock.ForegroundProperty, "color-text");
         netRow.Children.Add(netAmount);
 
@@ -499,7 +499,7 @@ public partial class SalaryPayoutDetailView : Window
     /// <summary>
     /// Button visibility follows the payout state: Calculate shows while pending; Recalculate and
     /// Pay show once calculated; Close shows once paid. Enabled state comes separately from
-    /// CanCalculate and CanPay, so a visible button can still be greyed out.
+    /// CanCalculate and CanPayOut, so a visible button can still be greyed out.
     /// </summary>
     private Control BuildFooter()
     {
@@ -522,7 +522,7 @@ public partial class SalaryPayoutDetailView : Window
         var calculate = CreatePrimaryButton("တွက်ချက်မည်");
         calculate.Bind(Button.CommandProperty, new Binding("CalculateCommand"));
         calculate.Bind(IsEnabledProperty, new Binding("CanCalculate"));
-        calculate.Bind(IsVisibleProperty, new Binding("IsPending"));
+        calculate.Bind(IsVisibleProperty, new Binding("IsNotCalculated"));
         buttons.Children.Add(calculate);
 
         var recalculate = CreateQuietButton("ပြန်တွက်မည်");
@@ -534,8 +534,8 @@ public partial class SalaryPayoutDetailView : Window
         buttons.Children.Add(recalculate);
 
         var pay = CreatePrimaryButton("ထုတ်ပေးမည်");
-        pay.Bind(Button.CommandProperty, new Binding("PayCommand"));
-        pay.Bind(IsEnabledProperty, new Binding("CanPay"));
+        pay.Bind(Button.CommandProperty, new Binding("PayOutCommand"));
+        pay.Bind(IsEnabledProperty, new Binding("CanPayOut"));
         pay.Bind(IsVisibleProperty, new Binding("IsCalculated"));
         buttons.Children.Add(pay);
 

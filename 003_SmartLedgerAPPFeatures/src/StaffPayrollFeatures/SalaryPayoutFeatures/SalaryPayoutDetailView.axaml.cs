@@ -1,30 +1,13 @@
 using Avalonia.Controls;
 using Avalonia.Interactivity;
-using Avalonia.Markup.Xaml;
-using System.Diagnostics.CodeAnalysis;
 
 namespace SmartLedgerAPP.Features.StaffPayrollFeatures.SalaryPayoutFeatures;
 
+// The window is built in code (SalaryPayoutDetailView.2.axaml.cs); its Close button uses this handler.
 public partial class SalaryPayoutDetailView : Window
 {
-    public SalaryPayoutDetailView()
-    {
-        InitializeComponent();
-    }
-
     private void OnCloseClick(object? sender, RoutedEventArgs e)
     {
         Close();
-    }
-
-    /// <summary>
-    /// Passing false skips AvaloniaXamlLoader.Load, so the window gets none of its XAML-declared
-    /// layout.
-    /// </summary>
-    [ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-            AvaloniaXamlLoader.Load(this);
     }
 }
