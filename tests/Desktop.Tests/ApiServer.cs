@@ -29,21 +29,30 @@ public static class ApiServer
     /// </summary>
     public static async Task<LoginResponseModel> SignInAsync()
     {
-        await StartAsync();
-        var password = "pw-" + Guid.NewGuid().ToString("N")[..8];
-        var user = new User { Username = "u" + Guid.NewGuid().ToString("N")[..16], PasswordHash = password, IsActive = true };
-        await using (var db = new AppDbContext(_dbOptions))
-        {
-            db.Users.Add(user);
-            await db.SaveChangesAsync();
-        }
-
+        var (username, password) = await AddUserAsync();
         var api = App.Current.Services.GetRequiredService<ApiService>();
-        var reply = await api.Login(new LoginRequestModel { Username = user.Username, Password = password });
+        var reply = await api.Login(new LoginRequestModel { Username = username, Password = password });
         Assert.True(reply is { IsSuccess: true, Data: not null }, $"login: {reply?.Message}");
         TokenStore.Apply(reply!.Data!);
         return reply.Data!;
     }
+
+    /// <summary>A users row with a plain-text password (the first login hashes it), as the README adds one.</summary>
+    public static async Task<(string Username, string Password)> AddUserAsync(string? name = null)
+    {
+        await StartAsync();
+        var password = "pw-" + Guid.NewGuid().ToString("N")[..8];
+        var user = new User { Username = "u" + Guid.NewGuid().ToString("N")[..16], PasswordHash = password, Name = name, IsActive = true };
+        await using (var db = NewDbContext())
+        {
+            db.Users.Add(user);
+            await db.SaveChangesAsync();
+        }
+        return (user.Username, password);
+    }
+
+    /// <summary>The API's database, for a test to inspect rows a job leaves behind.</summary>
+    public static AppDbContext NewDbContext() => new(_dbOptions);
 
     private static async Task StartAsync()
     {
