@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using SmartLedgerAPP.Features.InventoryFeatures.RmStockBalanceFeatures.ViewModels;
 using System;
 
 namespace SmartLedgerAPP.Features.InventoryFeatures.RmStockBalanceFeatures

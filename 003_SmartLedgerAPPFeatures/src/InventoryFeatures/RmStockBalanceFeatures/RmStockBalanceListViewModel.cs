@@ -8,7 +8,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Shared;
 using Shared.Models;
 using SmartLedgerAPP.Features.Reusable.DataList;
-using SmartLedgerAPP.Features.Reusable.Fields;
 using SmartLedgerAPP.ViewModels;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
