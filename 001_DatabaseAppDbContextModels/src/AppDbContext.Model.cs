@@ -15,6 +15,12 @@ public partial class AppDbContext
         optionsBuilder.UseSnakeCaseNamingConvention();
     }
 
+    // Amounts, prices, rates and quantities keep two decimals.
+    protected override void ConfigureConventions(ModelConfigurationBuilder configurationBuilder)
+    {
+        configurationBuilder.Properties<decimal>().HavePrecision(18, 2);
+    }
+
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
         modelBuilder.Entity<ExpenseDailyCounter>().HasKey(x => x.ExpenseDate);
