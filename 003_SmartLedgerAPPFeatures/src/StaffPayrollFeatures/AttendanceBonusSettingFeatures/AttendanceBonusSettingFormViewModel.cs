@@ -63,7 +63,8 @@ public partial class AttendanceBonusSettingFormViewModel : ViewModelBase
                 var rule = response.Data;
                 Setting.Id = rule.Id;
                 Setting.AllowedAbsentDays = rule.AllowedAbsentDays;
-                Setting.BonusAmount = rule.BonusAmount;
+                // The stored decimal comes back with its column's scale; dividing drops the trailing zeros.
+                Setting.BonusAmount = rule.BonusAmount / 1.000000000000000000000000000000000m;
                 Setting.Remark = rule.Remark;
                 EffectiveMonth = new DateOnly(rule.EffectiveMonth.Year, rule.EffectiveMonth.Month, 1);
                 OnPropertyChanged(nameof(Setting));

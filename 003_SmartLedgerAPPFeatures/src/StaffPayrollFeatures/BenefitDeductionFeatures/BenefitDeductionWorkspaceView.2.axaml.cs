@@ -22,15 +22,13 @@ public partial class BenefitDeductionWorkspaceView : Window
         row.Classes.Add("datalist-row");
 
         var selectAction = new InvokeCommandAction();
-        // The command lives on the window's DataContext, not on the line, so the binding climbs to
-        // the Window ancestor; without one it resolves to nothing and a press has no command to
-        // run.
-        selectAction.Bind(InvokeCommandAction.CommandProperty, new Binding("DataContext.SelectLineCommand")
-        {
-            RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(Window) }
-        });
-        // An empty Binding passes the row's own line as the command parameter.
-        selectAction.Bind(InvokeCommandAction.CommandParameterProperty, new Binding());
+        // The command lives on the window's DataContext, not on the line, so it is taken from the
+        // window the row is shown in; before the row is attached a press has no command to run. (The
+        // action is no visual, so an ancestor binding on it finds no tree to climb.)
+        row.AttachedToVisualTree += (_, _) =>
+            selectAction.Command = (TopLevel.GetTopLevel(row)?.DataContext as BenefitDeductionWorkspaceViewModel)?.SelectLineCommand;
+        // The row's own line is the command parameter.
+        selectAction.Bind(InvokeCommandAction.CommandParameterProperty, Avalonia.AvaloniaObjectExtensions.GetObservable(row, Avalonia.StyledElement.DataContextProperty));
 
         var pressedTrigger = new EventTriggerBehavior { EventName = "PointerPressed" };
         pressedTrigger.Actions.Add(selectAction);
