@@ -61,7 +61,7 @@ namespace Domain.Features.MasterSetupFeatures.CategoryFeatures
         public async Task<IActionResult> GetUnitsByTypeAsync([FromBody] object request)
         {
             // The body is a bare type string, and it must match the stored Type text exactly, for
-            // example the enum name FinishProduct.
+            // example the enum name PRODUCT.
             var typeRequest = GetData<string>();
             var result = await _categoryService.GetCategoryDropdownListByTypeAsync(typeRequest);
             return Execute(result);

@@ -26,7 +26,7 @@ namespace Domain.Features.MasterSetupFeatures.CategoryFeatures
         public string Name { get; set; } = string.Empty;
         /// <summary>
         /// Type is stored as the enum member's name text, not its number, and defaults to
-        /// FinishProduct.
+        /// PRODUCT.
         /// </summary>
         public string Type { get; set; } = EnumCategoryType.PRODUCT.ToString();
         public string? Description { get; set; }
