@@ -61,10 +61,11 @@ public class SaleInvoiceTests(ApiFixture fx) : IAsyncLifetime
     }
 
     [Fact]
-    public async Task SaleInvoice_CreateListGetUpdateDelete()
+    public async Task SaleInvoice_CreateListGetUpdateDelete_MovesStock_AndDeleteRestoresIt()
     {
         var m = await ArrangeAsync(stock: 10);
         Assert.True((await PostAsync("Create", Invoice(m, Yesterday, 2))).IsSuccess);
+        Assert.Equal(8m, await StockAsync(m.ProductId));
 
         var row = Assert.Single(await ListAsync("P" + m.Tag));
         Assert.Equal(("Village " + m.Tag, "Town " + m.Tag, "Agent " + m.Tag, "Water " + m.Tag, "Bottle " + m.Tag, 1000m),
@@ -74,10 +75,12 @@ public class SaleInvoiceTests(ApiFixture fx) : IAsyncLifetime
         update.Deposit = 500;
         update.PaymentStatus = "Paid";
         Assert.True((await PostAsync("Update", update)).IsSuccess);
+        Assert.Equal(6m, await StockAsync(m.ProductId));
         var got = (await PostAsync("GetById", row.Id)).Data!;
         Assert.Equal((row.InvoiceNo, 2000m, 1500m, "Paid"), (got.InvoiceNo, got.Amount, got.Balance, got.PaymentStatus));
 
         Assert.True((await PostAsync("Delete", row.Id)).IsSuccess);
+        Assert.Equal(10m, await StockAsync(m.ProductId));
         Assert.Equal(EnumRespType.NotFound, (await PostAsync("GetById", row.Id)).Type);
     }
 
@@ -92,21 +95,6 @@ public class SaleInvoiceTests(ApiFixture fx) : IAsyncLifetime
         var numbers = (await ListAsync("P" + m.Tag)).Select(x => x.InvoiceNo).Order().ToList();
         Assert.All(numbers, n => Assert.Matches($"^INV-{date:yyyyMMdd}\\d{{4,}}$", n));
         Assert.Equal(long.Parse(numbers[0][4..]) + 1, long.Parse(numbers[1][4..]));
-    }
-
-    [Fact]
-    public async Task InvoiceQty_MovesStock_AndDeleteRestoresIt()
-    {
-        var m = await ArrangeAsync(stock: 10);
-        Assert.True((await PostAsync("Create", Invoice(m, Yesterday, 3))).IsSuccess);
-        Assert.Equal(7m, await StockAsync(m.ProductId));
-
-        var id = Assert.Single(await ListAsync("P" + m.Tag)).Id;
-        Assert.True((await PostAsync("Update", Invoice(m, Yesterday, 5, id))).IsSuccess);
-        Assert.Equal(5m, await StockAsync(m.ProductId));
-
-        Assert.True((await PostAsync("Delete", id)).IsSuccess);
-        Assert.Equal(10m, await StockAsync(m.ProductId));
     }
 
     [Fact]
