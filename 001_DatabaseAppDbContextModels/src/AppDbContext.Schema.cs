@@ -5,12 +5,15 @@ namespace Database.AppDbContextModels;
 /// <summary>
 /// The schema: created from the model when the database has no tables yet (the API start calls this),
 /// then the NRC reference rows (Data/nrc.csv) are added while the nrc table is empty.
+/// Receipts keep no foreign-key constraint to their purchase item: RmPurchaseService.Update hard-deletes
+/// and re-inserts the items and its receipts stay (the constraint's cascade would delete them).
 /// </summary>
 public partial class AppDbContext
 {
     public async Task CreateSchemaAsync()
     {
-        await Database.EnsureCreatedAsync();
+        if (await Database.EnsureCreatedAsync())
+            await Database.ExecuteSqlRawAsync("ALTER TABLE rm_purchase_receipt DROP FOREIGN KEY fk_rm_purchase_receipt_rm_purchase_item_purchase_item_id");
         if (await Nrcs.AnyAsync()) return;
 
         using var stream = typeof(AppDbContext).Assembly.GetManifestResourceStream("Database.Data.nrc.csv")!;

@@ -6,6 +6,7 @@ using Domain.Features.InventoryFeatures.RmAdjustmentFeatures;
 using Domain.Features.InventoryFeatures.RmPurchaseFeatures;
 using Domain.Features.InventoryFeatures.RmPurchaseReceiptFeatures;
 using Domain.Features.InventoryFeatures.RmStockBalanceFeatures;
+using Microsoft.EntityFrameworkCore;
 using Shared;
 using Shared.Models;
 
@@ -138,6 +139,20 @@ public class InventoryTests(ApiFixture api)
         Assert.Equal("RECEIVED", full.Status);
         Assert.Equal(2, full.History.Count);
         Assert.Equal(100m, await CurrentStockAsync(m.RawMaterialId));
+    }
+
+    [Fact]
+    public async Task Updating_a_received_order_keeps_its_receipts()
+    {
+        var m = await SeedAsync();
+        var receiptId = await ReceiveAsync(m, 10);
+        var update = Order(m, 10);
+        update.Id = (await FindOrderAsync(m)).Id;
+
+        await Ok<RmPurchaseResponseModel>("api/RmPurchase/Update", update);
+
+        await using var db = api.NewDbContext();
+        Assert.True(await db.RmPurchaseReceipts.AnyAsync(r => r.Id == receiptId));
     }
 
     [Fact]
