@@ -6,7 +6,9 @@ namespace Shared
     public class CustomSettingModel
     {
         public bool EnableEncryption { get; set; }
+        public string AppVersion { get; set; } = string.Empty;
         public string ApiBaseUrl { get; set; } = string.Empty;
+        public string DefaultLanguage { get; set; } = string.Empty;
     }
 
     /// <summary>
