@@ -23,18 +23,26 @@ public static class ApiServer
     private static WebApplicationFactory<Program>? _factory;
     private static DbContextOptions<AppDbContext> _dbOptions = null!;
 
+    private static LoginResponseModel? _session;
+
     /// <summary>
     /// Adds a user and signs in through the program's ApiService as LoginViewModel does (TokenStore.Apply), so the
-    /// app's calls carry the token. One call per test class (sign-in is rate limited).
+    /// app's calls carry the token. Sign-in is rate limited per address (10 a minute, and the whole run shares
+    /// 127.0.0.1), so the run signs in once here and each later call applies that session again. One call per test
+    /// class.
     /// </summary>
     public static async Task<LoginResponseModel> SignInAsync()
     {
-        var (username, password) = await AddUserAsync();
-        var api = App.Current.Services.GetRequiredService<ApiService>();
-        var reply = await api.Login(new LoginRequestModel { Username = username, Password = password });
-        Assert.True(reply is { IsSuccess: true, Data: not null }, $"login: {reply?.Message}");
-        TokenStore.Apply(reply!.Data!);
-        return reply.Data!;
+        if (_session is null)
+        {
+            var (username, password) = await AddUserAsync();
+            var api = App.Current.Services.GetRequiredService<ApiService>();
+            var reply = await api.Login(new LoginRequestModel { Username = username, Password = password });
+            Assert.True(reply is { IsSuccess: true, Data: not null }, $"login: {reply?.Message}");
+            _session = reply!.Data!;
+        }
+        TokenStore.Apply(_session);
+        return _session;
     }
 
     /// <summary>A users row with a plain-text password (the first login hashes it), as the README adds one.</summary>
