@@ -39,6 +39,13 @@ public static class AppSession
         login.Request.Password = password;
         await login.LoginCommand.ExecuteAsync(null);
         Dispatcher.UIThread.RunJobs();
+        // The whole run shares one address's 10 sign-ins a minute: past it, wait for the window and press again.
+        if (login.ErrorMessage.StartsWith("Too many attempts"))
+        {
+            await Task.Delay(TimeSpan.FromSeconds(61));
+            await login.LoginCommand.ExecuteAsync(null);
+            Dispatcher.UIThread.RunJobs();
+        }
         return login;
     }
 
