@@ -132,30 +132,6 @@ public class ExpenseTabTests
         return list;
     }
 
-    private static async Task<TItem> Find<TItem>(DataListViewModel<TItem> grid, string text, Func<TItem, bool> match)
-    {
-        await Until(() => !grid.IsLoading, "list idle");
-        grid.SearchText = text;
-        await grid.SearchCommand.ExecuteAsync(null);
-        return Assert.Single(grid.Items, r => match(r));
-    }
-
-    private static async Task Gone<TItem>(DataListViewModel<TItem> grid, string text)
-    {
-        await Until(() => !grid.IsLoading, "list idle");
-        grid.SearchText = text;
-        await grid.SearchCommand.ExecuteAsync(null);
-        Assert.Empty(grid.Items);
-    }
-
-    /// <summary>Shows the form, presses its primary button and expects the form to close (saved).</summary>
-    private static async Task Submit(Window form)
-    {
-        form.Show();
-        await Run(Button(form, "btn-primary"));
-        Assert.False(form.IsVisible, "the form stays open: " + ErrorOf(form));
-    }
-
     /// <summary>Presses the form's delete button and confirms the app's dialog.</summary>
     private static async Task Delete(Window form)
     {
@@ -163,31 +139,5 @@ public class ExpenseTabTests
         AppSession.AnswerNextDialog(confirm: true);
         await Run(Button(form, "btn-delete"));
         await Until(() => !form.IsVisible, "the form to close: " + ErrorOf(form));
-    }
-
-    private static Button Button(Window window, string styleClass)
-    {
-        Dispatcher.UIThread.RunJobs();
-        return window.GetVisualDescendants().OfType<Button>().First(b => b.Classes.Contains(styleClass) && b.Command is not null);
-    }
-
-    private static async Task Run(Button button)
-    {
-        Assert.True(button.Command!.CanExecute(button.CommandParameter));
-        await ((IAsyncRelayCommand)button.Command).ExecuteAsync(button.CommandParameter);
-        Dispatcher.UIThread.RunJobs();
-    }
-
-    private static object? ErrorOf(Window form) => form.DataContext?.GetType().GetProperty("ErrorMessage")?.GetValue(form.DataContext);
-
-    private static async Task Until(Func<bool> done, string what)
-    {
-        for (var i = 0; i < 200; i++)
-        {
-            Dispatcher.UIThread.RunJobs();
-            if (done()) return;
-            await Task.Delay(50);
-        }
-        Assert.Fail("timed out waiting for " + what);
     }
 }

@@ -337,32 +337,6 @@ public class MasterSetupTabTests
         Window.WindowClosedEvent.AddClassHandler<Window>((w, _) => OpenWindows.Remove(w));
     }
 
-    /// <summary>Searches the list for <paramref name="text"/> and returns the one row that matches.</summary>
-    private static async Task<TItem> Find<TItem>(DataListViewModel<TItem> grid, string text, Func<TItem, bool> match)
-    {
-        await Until(() => !grid.IsLoading, "list idle");
-        grid.SearchText = text;
-        await grid.SearchCommand.ExecuteAsync(null);
-        return Assert.Single(grid.Items, r => match(r));
-    }
-
-    private static async Task Gone<TItem>(DataListViewModel<TItem> grid, string text)
-    {
-        await Until(() => !grid.IsLoading, "list idle");
-        grid.SearchText = text;
-        await grid.SearchCommand.ExecuteAsync(null);
-        Assert.Empty(grid.Items);
-        Assert.True(grid.IsEmpty);
-    }
-
-    /// <summary>Shows the form, presses its primary button and expects the form to close (saved).</summary>
-    private static async Task Submit(Window form)
-    {
-        form.Show();
-        await Run(Button(form, "btn-primary"));
-        Assert.False(form.IsVisible, "the form stays open: " + ErrorOf(form));
-    }
-
     /// <summary>Presses the edit form's delete button and confirms the app's dialog.</summary>
     private static async Task Delete(Window form)
     {
@@ -382,32 +356,5 @@ public class MasterSetupTabTests
         var reply = await Api.CategoryCreate(new CategoryRequestModel { Name = name, Type = type.ToString() });
         Assert.True(reply is { IsSuccess: true }, reply?.Message);
         return name;
-    }
-
-    private static Button Button(Window window, string styleClass)
-    {
-        Dispatcher.UIThread.RunJobs();
-        return window.GetVisualDescendants().OfType<Button>().First(b => b.Classes.Contains(styleClass) && b.Command is not null);
-    }
-
-    private static async Task Run(Button button)
-    {
-        Assert.True(button.Command!.CanExecute(button.CommandParameter));
-        if (button.Command is IAsyncRelayCommand command) await command.ExecuteAsync(button.CommandParameter);
-        else button.Command.Execute(button.CommandParameter);
-        Dispatcher.UIThread.RunJobs();
-    }
-
-    private static object? ErrorOf(Window form) => form.DataContext?.GetType().GetProperty("ErrorMessage")?.GetValue(form.DataContext);
-
-    private static async Task Until(Func<bool> done, string what)
-    {
-        for (var i = 0; i < 200; i++)
-        {
-            Dispatcher.UIThread.RunJobs();
-            if (done()) return;
-            await Task.Delay(50);
-        }
-        Assert.Fail("timed out waiting for " + what);
     }
 }

@@ -326,15 +326,6 @@ public class StaffPayrollTabTests
     private static async Task<SalaryPayoutDetailResponseModel> Detail(int staffId, DateOnly month) =>
         (await Api.SalaryPayoutGetDetail(new SalaryPayoutStaffRequestModel { StaffId = staffId, Year = month.Year, Month = month.Month })).Data!;
 
-    /// <summary>Searches the list for the text and returns the one row that matches.</summary>
-    private static async Task<TItem> Find<TItem>(DataListViewModel<TItem> grid, string text, Func<TItem, bool> match)
-    {
-        await Until(() => !grid.IsLoading, "list idle");
-        grid.SearchText = text;
-        await grid.SearchCommand.ExecuteAsync(null);
-        return Assert.Single(grid.Items, r => match(r));
-    }
-
     /// <summary>
     /// Shows the window and presses its visible button of the style class; unless told otherwise the window is
     /// expected to close (saved).
@@ -351,16 +342,5 @@ public class StaffPayrollTabTests
         Dispatcher.UIThread.RunJobs();
         if (!stays)
             Assert.False(window.IsVisible, "the form stays open: " + window.DataContext?.GetType().GetProperty("ErrorMessage")?.GetValue(window.DataContext));
-    }
-
-    private static async Task Until(Func<bool> done, string what)
-    {
-        for (var i = 0; i < 200; i++)
-        {
-            Dispatcher.UIThread.RunJobs();
-            if (done()) return;
-            await Task.Delay(50);
-        }
-        Assert.Fail("timed out waiting for " + what);
     }
 }

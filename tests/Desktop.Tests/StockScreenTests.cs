@@ -114,23 +114,6 @@ public partial class StockScreenTests
     private static Task<ProductStockBalanceResponseModel> ProductBalance(Masters m) =>
         Find(InventoryTab<ProductStockBalanceListViewModel>(4).DataGrid, m.ProductName, r => r.ProductId == m.ProductId);
 
-    /// <summary>Searches the list for <paramref name="text"/> and returns the one row that matches.</summary>
-    private static async Task<TItem> Find<TItem>(DataListViewModel<TItem> grid, string text, Func<TItem, bool> match)
-    {
-        await Until(() => !grid.IsLoading, "list idle");
-        grid.SearchText = text;
-        await grid.SearchCommand.ExecuteAsync(null);
-        return Assert.Single(grid.Items, r => match(r));
-    }
-
-    private static async Task Gone<TItem>(DataListViewModel<TItem> grid, string text)
-    {
-        await Until(() => !grid.IsLoading, "list idle");
-        grid.SearchText = text;
-        await grid.SearchCommand.ExecuteAsync(null);
-        Assert.Empty(grid.Items);
-    }
-
     /// <summary>Shows a dialog as its list does once its view model is loaded; the test then fills it as a user would.</summary>
     private static TWindow Show<TWindow>(TWindow dialog) where TWindow : Window
     {
@@ -163,18 +146,5 @@ public partial class StockScreenTests
         if (command is IAsyncRelayCommand async) await async.ExecuteAsync(button.CommandParameter);
         else command.Execute(button.CommandParameter);
         Dispatcher.UIThread.RunJobs();
-    }
-
-    private static object? ErrorOf(Window form) => form.DataContext?.GetType().GetProperty("ErrorMessage")?.GetValue(form.DataContext);
-
-    private static async Task Until(Func<bool> done, string what)
-    {
-        for (var i = 0; i < 200; i++)
-        {
-            Dispatcher.UIThread.RunJobs();
-            if (done()) return;
-            await Task.Delay(50);
-        }
-        Assert.Fail("timed out waiting for " + what);
     }
 }
