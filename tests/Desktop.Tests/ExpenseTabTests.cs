@@ -120,16 +120,7 @@ public class ExpenseTabTests
     {
         await SignedIn;
         var page = new ExpenseViewModel();
-        var window = new Window { Width = 1400, Height = 900, Content = new ExpenseView { DataContext = page } };
-        window.Show();
-        page.SelectedSubTab = page.SubTabs[index];
-        Dispatcher.UIThread.RunJobs();
-        var list = grid(Assert.IsType<TList>(page.SubTabs[index].Content));
-        await Until(() => !list.IsLoading && list.EmptyMessage != string.Empty, "first load");
-        var frame = window.GetVisualDescendants().OfType<DataListView>().Single();
-        Assert.Equal(typeof(TList).Name.Replace("ViewModel", "View"), frame.GetVisualAncestors().OfType<UserControl>().First().GetType().Name);
-        Assert.Same(list, frame.GridContext);
-        return list;
+        return await OpenListTab(new ExpenseView { DataContext = page }, page.SubTabs, tab => page.SelectedSubTab = tab, index, grid);
     }
 
     /// <summary>Presses the form's delete button and confirms the app's dialog.</summary>

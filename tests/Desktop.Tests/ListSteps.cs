@@ -4,12 +4,32 @@ using Avalonia.Threading;
 using Avalonia.VisualTree;
 using CommunityToolkit.Mvvm.Input;
 using SmartLedgerAPP.Features.Reusable.DataList;
+using SmartLedgerAPP.Features.Shell;
 
 namespace Desktop.Tests;
 
 /// <summary>The steps the tab tests share: search a list, press a form's button, wait for the UI thread.</summary>
 public static class ListSteps
 {
+    /// <summary>
+    /// Shows the page in a window, selects tab <paramref name="index"/> and waits for its list (shown by the view
+    /// locator inside the list frame) to load; returns the list.
+    /// </summary>
+    public static async Task<DataListViewModel<TItem>> OpenListTab<TList, TItem>(UserControl view, IList<SubTabItem> tabs,
+        Action<SubTabItem> select, int index, Func<TList, DataListViewModel<TItem>> grid)
+    {
+        var window = new Window { Width = 1400, Height = 900, Content = view };
+        window.Show();
+        select(tabs[index]);
+        Dispatcher.UIThread.RunJobs();
+        var list = grid(Assert.IsType<TList>(tabs[index].Content));
+        await Until(() => !list.IsLoading && list.EmptyMessage != string.Empty, "first load");
+        var frame = window.GetVisualDescendants().OfType<DataListView>().Single();
+        Assert.Equal(typeof(TList).Name.Replace("ViewModel", "View"), frame.GetVisualAncestors().OfType<UserControl>().First().GetType().Name);
+        Assert.Same(list, frame.GridContext);
+        return list;
+    }
+
     /// <summary>Searches the list for <paramref name="text"/> and returns the one row that matches.</summary>
     public static async Task<TItem> Find<TItem>(DataListViewModel<TItem> grid, string text, Func<TItem, bool> match)
     {
