@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Threading.Tasks;
 
 namespace SmartLedgerAPP.Services;
 
@@ -11,8 +10,6 @@ public interface ILoadingService : INotifyPropertyChanged
     string Message { get; }
     bool IsSuppressed { get; }
     IDisposable Begin(string? message = null);
-    Task RunAsync(Func<Task> work, string? message = null);
-    Task<T> RunAsync<T>(Func<Task<T>> work, string? message = null);
     void Show(string? message = null);
     void Hide();
     IDisposable Suppress();

@@ -7,9 +7,7 @@ namespace SmartLedgerAPP.Services;
 public interface INavigationService : INotifyPropertyChanged
 {
     ViewModelBase CurrentView { get; }
-    bool CanGoBack { get; }
     void NavigateTo<TViewModel>() where TViewModel : ViewModelBase;
-    void NavigateTo(ViewModelBase viewModel);
     void ResetTo<TViewModel>() where TViewModel : ViewModelBase;
     void GoBack();
 }
