@@ -2,7 +2,6 @@ using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
-using CommunityToolkit.Mvvm.Input;
 using Domain.Features.ExpenseFeatures.AccountsReceivableFeatures;
 using Domain.Features.ExpenseFeatures.ExpenseRecordFeatures;
 using Domain.Features.ExpenseFeatures.ExpenseTypeFeatures;

@@ -17,7 +17,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Shared;
 using SmartLedgerAPP;
 using SmartLedgerAPP.Features.Reusable;
-using SmartLedgerAPP.Features.Reusable.DataList;
 using SmartLedgerAPP.Features.StaffPayrollFeatures;
 using SmartLedgerAPP.Features.StaffPayrollFeatures.AttendanceBonusSettingFeatures;
 using SmartLedgerAPP.Features.StaffPayrollFeatures.AttendanceFeatures;
