@@ -6,7 +6,7 @@ namespace Database.AppDbContextModels;
 /// The schema: created from the model when the database has no tables yet (the API start calls this),
 /// then the NRC reference rows (Data/nrc.csv) are added while the nrc table is empty.
 /// Receipts keep no foreign-key constraint to their purchase item: RmPurchaseService.Update hard-deletes
-/// and re-inserts the items and its receipts stay (the constraint's cascade would delete them).
+/// an item that the request no longer holds and its receipts stay (the constraint's cascade would delete them).
 /// </summary>
 public partial class AppDbContext
 {

@@ -145,14 +145,28 @@ public class InventoryTests(ApiFixture api)
     public async Task Updating_a_received_order_keeps_its_receipts()
     {
         var m = await SeedAsync();
-        var receiptId = await ReceiveAsync(m, 10);
+        await Ok<RmPurchaseResponseModel>("api/RmPurchase/Create", Order(m, 10));
+        var order = await FindOrderAsync(m);
+        var received = await Ok<RmPurchaseReceiptSummaryResponseModel>("api/RmPurchaseReceipt/Create",
+            new RmPurchaseReceiptRequestModel { RmPurchaseId = order.Id, ReceivedQty = 4, ReceiptDate = Today });
         var update = Order(m, 10);
-        update.Id = (await FindOrderAsync(m)).Id;
+        update.Id = order.Id;
+        update.Reason = "changed";
+        update.Items[0].Id = Assert.Single((await Ok<RmPurchaseResponseModel>("api/RmPurchase/GetById", order.Id)).Items).Id;
 
         await Ok<RmPurchaseResponseModel>("api/RmPurchase/Update", update);
 
+        var summary = await Ok<RmPurchaseReceiptSummaryResponseModel>("api/RmPurchaseReceipt/GetSummary", order.Id);
+        Assert.Equal((4m, 6m), (summary.TotalReceivedQty, summary.RemainingQty));
+        Assert.True((await Ok<RmPurchaseResponseModel>("api/RmPurchase/GetById", order.Id)).HasReceipts);
+        await Refused<RmPurchaseReceiptSummaryResponseModel>("api/RmPurchaseReceipt/Create",
+            new RmPurchaseReceiptRequestModel { RmPurchaseId = order.Id, ReceivedQty = 7, ReceiptDate = Today });
+
+        // An update that no longer holds the received item removes it; its receipt row stays.
+        update.Items[0].Id = 0;
+        await Ok<RmPurchaseResponseModel>("api/RmPurchase/Update", update);
         await using var db = api.NewDbContext();
-        Assert.True(await db.RmPurchaseReceipts.AnyAsync(r => r.Id == receiptId));
+        Assert.True(await db.RmPurchaseReceipts.AnyAsync(r => r.Id == received.History[0].Id));
     }
 
     [Fact]

@@ -133,19 +133,28 @@ public partial class RmPurchaseService : IRmPurchaseService
 
             _context.RmPurchases.Update(purchase);
 
-            // Old item rows are hard-removed and all items are re-inserted, so item Ids change on
-            // every update. Anything keyed on an item Id, such as receipts via PurchaseItemId,
-            // will no longer match the new rows.
+            // Item rows are kept and changed in place when the request carries their Id, so
+            // receipts keyed on PurchaseItemId stay joined. Only rows that the request no longer
+            // holds are hard-removed, and only request items without such a row are inserted.
             var oldItems = await _context.RmPurchaseItems
+                .AsTracking()
                 .Where(i => i.RmPurchaseId == purchase.Id)
                 .ToListAsync();
 
-            _context.RmPurchaseItems.RemoveRange(oldItems);
-            // Removals are saved before inserting so the delete and the re-insert run as separate
+            _context.RmPurchaseItems.RemoveRange(oldItems.Where(o => request.Items.All(i => i.Id != o.Id)));
+            // Removals are saved before inserting so the delete and the insert run as separate
             // saves. Both sit inside the same transaction, so a failure rolls back both.
             await _context.SaveChangesAsync();
 
-            await InsertItemsAsync(purchase.Id, request.Items, now);
+            foreach (var old in oldItems)
+            {
+                var item = request.Items.FirstOrDefault(i => i.Id == old.Id);
+                if (item is null) continue;
+                SetItemValues(old, item);
+                old.ModifiedDate = now;
+            }
+
+            await InsertItemsAsync(purchase.Id, request.Items.Where(i => oldItems.All(o => o.Id != i.Id)).ToList(), now);
             await _context.SaveChangesAsync();
 
             await transaction.CommitAsync();
@@ -288,29 +297,35 @@ public partial class RmPurchaseService : IRmPurchaseService
     {
         var entities = items.Select(item =>
         {
-            // Balance is the line value less discount and deposit, clamped at zero, so an overpaid
-            // deposit never leaves a negative due. For example, 10 × 5 − 5 − 20 gives 25, and 10 ×
-            // 5 − 0 − 60 gives −10, which is stored as 0.
-            var balance = item.OrderedQty * item.UnitPrice - item.Discount - item.DepositPaid;
-
-            return new RmPurchaseItem
+            var entity = new RmPurchaseItem
             {
                 RmPurchaseId = rmPurchaseId,
-                RawMaterialId = item.RawMaterialId,
-                RequestedQty = item.RequestedQty,
-                OrderedQty = item.OrderedQty,
-                UnitPrice = item.UnitPrice,
-                Discount = item.Discount,
-                DepositPaid = item.DepositPaid,
-                BalanceDue = balance < 0 ? 0 : balance,
-                ExpectedArrivalDate = item.ExpectedArrivalDate,
-                Remark = item.Remark,
                 CreatedDate = now,
                 DelFg = false
             };
+            SetItemValues(entity, item);
+            return entity;
         }).ToList();
 
         await _context.RmPurchaseItems.AddRangeAsync(entities);
+    }
+
+    private static void SetItemValues(RmPurchaseItem entity, RmPurchaseItemRequestModel item)
+    {
+        // Balance is the line value less discount and deposit, clamped at zero, so an overpaid
+        // deposit never leaves a negative due. For example, 10 × 5 − 5 − 20 gives 25, and 10 ×
+        // 5 − 0 − 60 gives −10, which is stored as 0.
+        var balance = item.OrderedQty * item.UnitPrice - item.Discount - item.DepositPaid;
+
+        entity.RawMaterialId = item.RawMaterialId;
+        entity.RequestedQty = item.RequestedQty;
+        entity.OrderedQty = item.OrderedQty;
+        entity.UnitPrice = item.UnitPrice;
+        entity.Discount = item.Discount;
+        entity.DepositPaid = item.DepositPaid;
+        entity.BalanceDue = balance < 0 ? 0 : balance;
+        entity.ExpectedArrivalDate = item.ExpectedArrivalDate;
+        entity.Remark = item.Remark;
     }
 
     private static decimal CalculateTotalAmount(List<RmPurchaseItemRequestModel> items)
