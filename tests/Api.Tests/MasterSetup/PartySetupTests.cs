@@ -56,13 +56,33 @@ public class PartySetupTests : MasterSetupTestBase
     public async Task Supplier_round_trip_with_supply_categories()
     {
         var category = await NewCategoryAsync("Supplier");
+        var other = await NewCategoryAsync("Supplier");
         var name = Unique("sup");
         var row = await RoundTrip<SupplierResponseModel>("Supplier", name,
             new SupplierRequestModel { Name = name, SupplyCategoryIds = [category.Id] },
-            r => new SupplierRequestModel { Id = r.Id, Name = r.Name, Phone = "09-2", SupplyCategoryIds = [category.Id] },
-            r => r.Phone == "09-2" && r.SupplyCategories.Single().CategoryId == category.Id);
+            r => new SupplierRequestModel { Id = r.Id, Name = r.Name, Phone = "09-2", SupplyCategoryIds = [other.Id] },
+            r => r.Phone == "09-2" && r.SupplyCategories.Single().CategoryId == other.Id);
         Assert.StartsWith("SUP", row.SupplierCode);
         Assert.Equal(category.Id, row.SupplyCategories.Single().CategoryId);
+    }
+
+    [Fact]
+    public async Task Supplier_update_restores_a_removed_supply_category()
+    {
+        var category = await NewCategoryAsync("Supplier");
+        var other = await NewCategoryAsync("Supplier");
+        var name = Unique("sup");
+        await Ok<SupplierResponseModel>("api/Supplier/Create", new SupplierRequestModel { Name = name, SupplyCategoryIds = [category.Id] });
+        var id = Assert.Single(await Find<SupplierResponseModel>("Supplier", name)).Id;
+
+        async Task<int[]> UpdateAsync(params int[] categoryIds)
+        {
+            await Ok<SupplierResponseModel>("api/Supplier/Update", new SupplierRequestModel { Id = id, Name = name, SupplyCategoryIds = [.. categoryIds] });
+            return (await Ok<SupplierResponseModel>("api/Supplier/GetById", id))!.SupplyCategories.Select(c => c.CategoryId).Order().ToArray();
+        }
+
+        Assert.Equal([other.Id], await UpdateAsync(other.Id));
+        Assert.Equal([category.Id, other.Id], await UpdateAsync(other.Id, category.Id));
     }
 
     [Fact]

@@ -180,6 +180,7 @@ namespace Domain.Features.MasterSetupFeatures.SupplierFeatures
             var now = _baseService.CurrentMyanmarDateTime;
 
             var existing = await _context.SupplierSupplyCategories
+                .AsTracking()
                 .Where(x => x.SupplierId == supplierId)
                 .ToListAsync();
 
