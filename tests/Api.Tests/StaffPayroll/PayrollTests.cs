@@ -248,4 +248,31 @@ public class PayrollTests(ApiFixture fixture)
         Assert.Equal((30_000m, 270_000m, 20_000m), (first.ActualDeduction, first.NetSalary, first.NewRemainingBalance));
         Assert.Equal((30_000m, 20_000m), (again.ActualDeduction, again.NewRemainingBalance));
     }
+
+    [Fact]
+    public async Task Monthly_advance_deduction_on_a_calculated_payroll_charges_the_instalment_once_through_payout()
+    {
+        var client = await ClientAsync();
+        var staff = await CreateStaffAsync(client, new DateOnly(Y, 1, 1), 300_000m);
+        await MarkAsync(client, staff.Id, new DateOnly(Y, 4, 1), 10, absentDays: [2, 3, 4]);
+        AssertSuccess(await client.PostAsync<StaffSalaryAdvanceResponseModel>("api/StaffSalaryAdvance/Create", new StaffSalaryAdvanceRequestModel
+        {
+            StaffId = staff.Id, AdvanceAmount = 40_000m, AdvanceDate = new DateOnly(Y, 3, 10), MonthlyRepaymentAmount = 25_000m
+        }));
+        // 300,000 − 20,000 for two absences over the rule − 25,000 instalment.
+        Assert.Equal(255_000m, (await client.PostAsync<SalaryPayoutDetailResponseModel>("api/SalaryPayout/Calculate", Month(staff, 4))).Result!.Data!.NetPayable);
+        await using var db = fixture.NewDbContext();
+        var payrollId = (await db.StaffPayrolls.SingleAsync(p => p.StaffId == staff.Id && p.PayrollMonth == new DateOnly(Y, 4, 1))).Id;
+
+        var processed = (await client.PostAsync<StaffAdvanceDeductionResponseModel>("api/StaffSalaryAdvance/ProcessMonthlyAdvanceDeduction",
+            new StaffAdvanceDeductionRequestModel { EmployeeId = staff.Id, PayrollMonthId = payrollId })).Result!.Data!;
+        Assert.Equal((25_000m, 255_000m, 15_000m), (processed.ActualDeduction, processed.NetSalary, processed.NewRemainingBalance));
+
+        var paid = await client.PostAsync<SalaryPayoutDetailResponseModel>("api/SalaryPayout/PayOut", Month(staff, 4));
+        AssertSuccess(paid);
+        Assert.Equal(("PAID", 255_000m, 25_000m), (paid.Result!.Data!.PaymentStatus, paid.Result.Data.NetPayable, paid.Result.Data.AdvanceDeduction));
+        var advance = Assert.Single((await client.PostAsync<List<StaffSalaryAdvanceResponseModel>>("api/StaffSalaryAdvance/GetByStaffId", staff.Id)).Result!.Data!);
+        Assert.Equal(15_000m, advance.RemainingAmount);
+        Assert.Equal(25_000m, (await db.StaffAdvanceRepayments.SingleAsync(r => r.AdvanceId == advance.Id)).Amount);
+    }
 }

@@ -43,6 +43,11 @@ public class StaffTests(ApiFixture fixture)
 
         AssertSuccess(await client.PostAsync<StaffResponseModel>("api/Staff/Delete", staff.Id));
         Assert.Equal(EnumRespType.NotFound, (await client.PostAsync<StaffResponseModel>("api/Staff/GetById", staff.Id)).Result!.Type);
+        var histories = new StaffJobHistoryListRequestModel { StaffId = staff.Id };
+        Assert.Empty((await client.PostAsync<PagingResponse<StaffJobHistoryResponseModel>>("api/StaffJobHistory/getAllPaginated", histories)).Result!.Data!.DataList);
+        Assert.DoesNotContain((await client.PostAsync<List<StaffJobHistoryResponseModel>>("api/StaffJobHistory/GetAll", new object())).Result!.Data!, h => h.StaffId == staff.Id);
+        histories.IncludeDeleted = true;
+        Assert.Single((await client.PostAsync<PagingResponse<StaffJobHistoryResponseModel>>("api/StaffJobHistory/getAllPaginated", histories)).Result!.Data!.DataList);
     }
 
     [Fact]

@@ -576,7 +576,15 @@ public class SalaryPayoutService(
         List<StaffSalaryAdvance> advances = await GetAdvancesForMonthAsync(staffIdList, monthEnd);
         Dictionary<int, decimal> repaidFromMonth = await GetRepaidFromMonthAsync(advances, monthStart);
         decimal advanceOwed = advances.Sum(a => GetAdvanceOwedAtMonthStart(a, repaidFromMonth));
-        decimal advanceDeduction = advances.Sum(GetAdvanceDeduction);
+        // A repayment already booked on this month's payroll (ProcessMonthlyAdvanceDeduction) is
+        // that advance's deduction for the month.
+        Dictionary<int, decimal> bookedThisMonth = await _context.StaffAdvanceRepayments
+            .Join(_context.StaffPayrolls, r => r.PayrollId, p => p.Id, (r, p) => new { r, p })
+            .Where(x => !x.r.DelFg && !x.p.DelFg && x.p.StaffId == staff.Id && x.p.PayrollMonth == monthStart)
+            .GroupBy(x => x.r.AdvanceId)
+            .Select(g => new { AdvanceId = g.Key, Amount = g.Sum(x => x.r.Amount) })
+            .ToDictionaryAsync(x => x.AdvanceId, x => x.Amount);
+        decimal advanceDeduction = advances.Sum(a => bookedThisMonth.TryGetValue(a.Id, out decimal booked) ? booked : GetAdvanceDeduction(a));
 
         AttendanceBonusSettingResponseModel? bonusSetting =
             await _attendanceBonusSettingService.GetRuleForMonthAsync(monthStart.Year, monthStart.Month);
@@ -1069,24 +1077,31 @@ public class SalaryPayoutService(
         DateTime paidDate,
         AppDbContext context)
     {
+        // Repayments already booked on this payroll (ProcessMonthlyAdvanceDeduction) count toward
+        // the total, and their advances are not repaid from it a second time.
+        decimal bookedTotal = await context.StaffAdvanceRepayments
+            .Where(r => r.PayrollId == payrollId && !r.DelFg)
+            .SumAsync(r => r.Amount);
+
         // AdvanceDate must be on or before month end, matching GetAdvancesForMonthAsync. An
         // advance dated after the month is never repaid from that month's payroll.
         List<StaffSalaryAdvance> unsettledAdvances = await context.StaffSalaryAdvances
             .Where(x => !x.DelFg
                 && x.StaffId == staffId
                 && !x.IsSettled
-                && x.AdvanceDate <= monthEnd)
+                && x.AdvanceDate <= monthEnd
+                && !context.StaffAdvanceRepayments.Any(r => r.AdvanceId == x.Id && r.PayrollId == payrollId && !r.DelFg))
             .ToListAsync();
 
         if (unsettledAdvances.Count == 0)
         {
-            return 0;
+            return bookedTotal;
         }
 
         DateOnly repaymentDate = DateOnly.FromDateTime(paidDate);
         List<StaffAdvanceRepayment> repayments = new();
         List<StaffSalaryAdvance> touchedAdvances = new();
-        decimal totalDeducted = 0m;
+        decimal totalDeducted = bookedTotal;
 
         foreach (StaffSalaryAdvance advance in unsettledAdvances)
         {

@@ -6,7 +6,8 @@ public partial class StaffJobHistoryService
 {
     /// <summary>
     /// Job histories with their staff and the staff's lowest-Id live emergency contact, as an
-    /// unexecuted query. A null staffId means no filter by staff.
+    /// unexecuted query. A null staffId means no filter by staff; rows of a deleted staff member
+    /// are left out unless includeDeleted.
     /// </summary>
     private IQueryable<StaffJobHistoryResponseModel> GetQuery(bool includeDeleted, int? staffId)
     {
@@ -14,7 +15,7 @@ public partial class StaffJobHistoryService
             .AsNoTracking()
             .Where(x => includeDeleted || !x.DelFg)
             .Where(x => staffId == null || x.StaffId == staffId)
-            .Join(_context.Staff, h => h.StaffId, s => s.Id, (h, s) => new
+            .Join(_context.Staff.Where(s => includeDeleted || !s.DelFg), h => h.StaffId, s => s.Id, (h, s) => new
             {
                 History = h,
                 Staff = s,

@@ -284,16 +284,21 @@ public partial class StaffSalaryAdvanceService : IStaffSalaryAdvanceService
         }
         advance.ModifiedDate = _baseService.CurrentMyanmarDateTime;
 
-        // 6. Update payroll deduction
-        payroll.AdvanceDeduction += actualDeduction;
-        // Net pay is rebuilt from its parts rather than reduced by the deduction alone, so it
-        // stays equal to gross minus TotalDeductions minus the accumulated AdvanceDeduction.
-        payroll.NetPayable = payroll.BaseSalary
-                           + payroll.AttendanceBonus
-                           + payroll.TotalBenefits
-                           - payroll.TotalDeductions
-                           - payroll.AdvanceDeduction;
-        payroll.ModifiedDate = _baseService.CurrentMyanmarDateTime;
+        // 6. Update payroll deduction, unless the payroll already holds this instalment: a
+        // calculated payroll's AdvanceDeduction has the instalment of every open advance, less
+        // what is already booked as repayments on it.
+        var bookedOnPayroll = await _context.StaffAdvanceRepayments
+            .Where(x => x.PayrollId == payroll.Id && !x.DelFg)
+            .SumAsync(x => x.Amount);
+        if (payroll.AdvanceDeduction - bookedOnPayroll < actualDeduction)
+        {
+            payroll.AdvanceDeduction += actualDeduction;
+            // Net pay is lowered by the deduction alone. The absence deduction is not stored
+            // apart, so the net cannot be rebuilt from the stored parts.
+            payroll.NetPayable -= actualDeduction;
+            payroll.ModifiedDate = _baseService.CurrentMyanmarDateTime;
+            _context.StaffPayrolls.Update(payroll);
+        }
 
         // 7. Create repayment record for audit trail
         var repayment = new StaffAdvanceRepayment
@@ -310,7 +315,6 @@ public partial class StaffSalaryAdvanceService : IStaffSalaryAdvanceService
         await _context.StaffAdvanceRepayments.AddAsync(repayment);
 
         _context.StaffSalaryAdvances.Update(advance);
-        _context.StaffPayrolls.Update(payroll);
         // The advance balance, the payroll totals and the repayment row are written by one
         // SaveChanges, so they are stored together or not at all.
         await _context.SaveChangesAsync();
