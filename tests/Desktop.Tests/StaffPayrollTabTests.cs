@@ -203,7 +203,7 @@ public class StaffPayrollTabTests
     }
 
     [AvaloniaFact]
-    public async Task Advance_tab_adds_changes_the_repayment_and_deletes_an_advance()
+    public async Task Advance_tab_adds_changes_the_repayment_settles_and_deletes_an_advance()
     {
         var list = await OpenTab<StaffSalaryAdvanceListViewModel, StaffSalaryAdvanceListView>(5);
         var staff = await AddStaff(300000, FirstOfMonth);
@@ -221,6 +221,20 @@ public class StaffPayrollTabTests
         form.MonthlyRepaymentAmountText = "45000";
         await form.SubmitAdvanceCommand.ExecuteAsync(null);
         Assert.Equal(45000m, Assert.Single(await Advances(staff.Id)).MonthlyRepaymentAmount);
+
+        // A double-tapped advance opens in the edit window; "cleared" and update settle it.
+        StaffSalaryAdvanceEditView? edit = null;
+        using (Window.WindowOpenedEvent.AddClassHandler<StaffSalaryAdvanceEditView>((window, _) => edit = window))
+        {
+            var opening = form.OpenEditAdvanceCommand.ExecuteAsync(Assert.Single(form.AdvanceHistory));
+            await Until(() => edit is not null, "the edit window");
+            ((StaffSalaryAdvanceFormViewModel)edit!.DataContext!).IsCleared = true;
+            await Run(Button(edit, "btn-primary"));
+            await opening;
+        }
+        Assert.Equal(0m, Assert.Single(form.AdvanceHistory).RemainingAmount);
+        Assert.True(Assert.Single(await Advances(staff.Id)).IsSettled);
+        await Find(list.DataGrid, staff.Name, s => s.StaffId == staff.Id && s.TotalRemainingBalance == 0);
 
         AppSession.AnswerNextDialog(confirm: true);
         await form.DeleteHistoryAdvanceCommand.ExecuteAsync(Assert.Single(form.AdvanceHistory));
@@ -270,6 +284,7 @@ public class StaffPayrollTabTests
         })).IsSuccess);
         await list.PreviousMonthCommand.ExecuteAsync(null);
         var row = await Find(list.DataGrid, staff.Name, r => r.StaffId == staff.Id);
+        Assert.Equal(50000m, row.AdvanceOwed);
 
         await row.CalculateCommand.ExecuteAsync(null);
         var window = new SalaryPayoutDetailView { DataContext = row };

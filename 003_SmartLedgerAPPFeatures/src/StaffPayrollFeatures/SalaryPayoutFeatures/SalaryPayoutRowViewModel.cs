@@ -202,6 +202,7 @@ public partial class SalaryPayoutRowViewModel : ObservableObject
         TotalBenefits = data.TotalBenefits;
         TotalDeductions = data.TotalDeductions;
         AdvanceDeduction = data.AdvanceDeduction;
+        AdvanceOwed = data.AdvanceOwed;
         NetPayable = data.NetPayable;
         BaseSalary = data.BaseSalary;
         MonthlySalary = data.MonthlySalary;

@@ -1,3 +1,4 @@
+using Avalonia.Controls.ApplicationLifetimes;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
@@ -782,6 +783,32 @@ public partial class StaffSalaryAdvanceFormViewModel : ViewModelBase
             return;
         }
         SelectedHistoryItem = historyItem;
+    }
+
+    /// <summary>
+    /// A double-tapped history row opens the edit window on that advance, loaded by its id, where
+    /// it can be marked cleared and updated or settled. The history reloads when it closes.
+    /// </summary>
+    [RelayCommand]
+    private async Task OpenEditAdvanceAsync(StaffSalaryAdvanceResponseModel? historyItem)
+    {
+        if (historyItem == null) return;
+
+        var editViewModel = new StaffSalaryAdvanceFormViewModel();
+        await editViewModel.LoadAdvanceDataAsync(historyItem.Id);
+        var editView = new StaffSalaryAdvanceEditView { DataContext = editViewModel };
+        var closed = new TaskCompletionSource();
+        editView.Closed += (_, _) => closed.TrySetResult();
+        // Parented to the active window (this advance window) as DialogService parents its
+        // dialogs; with no desktop lifetime the window opens modeless.
+        if (Avalonia.Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
+            _ = editView.ShowDialog(desktop.Windows.FirstOrDefault(w => w.IsActive) ?? desktop.MainWindow!);
+        else
+            editView.Show();
+        await closed.Task;
+
+        await LoadAdvanceHistoryAsync(historyItem.StaffId);
+        ResetToCreateMode();
     }
 
     partial void OnSelectedHistoryItemChanged(StaffSalaryAdvanceResponseModel? value)
