@@ -578,12 +578,7 @@ public class SalaryPayoutService(
         decimal advanceOwed = advances.Sum(a => GetAdvanceOwedAtMonthStart(a, repaidFromMonth));
         // A repayment already booked on this month's payroll (ProcessMonthlyAdvanceDeduction) is
         // that advance's deduction for the month.
-        Dictionary<int, decimal> bookedThisMonth = await _context.StaffAdvanceRepayments
-            .Join(_context.StaffPayrolls, r => r.PayrollId, p => p.Id, (r, p) => new { r, p })
-            .Where(x => !x.r.DelFg && !x.p.DelFg && x.p.StaffId == staff.Id && x.p.PayrollMonth == monthStart)
-            .GroupBy(x => x.r.AdvanceId)
-            .Select(g => new { AdvanceId = g.Key, Amount = g.Sum(x => x.r.Amount) })
-            .ToDictionaryAsync(x => x.AdvanceId, x => x.Amount);
+        Dictionary<int, decimal> bookedThisMonth = await GetRepaidFromMonthAsync(advances, monthStart, thisMonthOnly: true);
         decimal advanceDeduction = advances.Sum(a => bookedThisMonth.TryGetValue(a.Id, out decimal booked) ? booked : GetAdvanceDeduction(a));
 
         AttendanceBonusSettingResponseModel? bonusSetting =
@@ -858,10 +853,10 @@ public class SalaryPayoutService(
     /// START of this payout month (before this month's own
     /// repayment) - derived, not stored: add back every repayment
     /// row from this month onward for that advance. One batch query
-    /// for the whole page instead of one per staff row.
+    /// for the whole page instead of one per staff row. thisMonthOnly leaves out later months.
     /// </summary>
     private async Task<Dictionary<int, decimal>> GetRepaidFromMonthAsync(
-        List<StaffSalaryAdvance> advances, DateOnly monthStart)
+        List<StaffSalaryAdvance> advances, DateOnly monthStart, bool thisMonthOnly = false)
     {
         if (advances.Count == 0)
         {
@@ -880,7 +875,8 @@ public class SalaryPayoutService(
                     (r, p) => new { r, p })
                 .Where(x => !x.r.DelFg
                     && advanceIds.Contains(x.r.AdvanceId)
-                    && x.p.PayrollMonth >= monthStart);
+                    && x.p.PayrollMonth >= monthStart
+                    && (!thisMonthOnly || x.p.PayrollMonth == monthStart));
 
         var repaidThisMonthAndLater = await repaymentsQuery
             .Select(x => new { x.r.AdvanceId, x.r.Amount })
