@@ -40,7 +40,7 @@ public class AuthTests(ApiFixture api)
         var locked = await api.LoginAsync(client, user.Username, "right");
 
         Assert.Equal(HttpStatusCode.BadRequest, locked.Status);
-        Assert.Contains("Too many failed login attempts", locked.Result!.Message);
+        Assert.Equal("Invalid username or password.", locked.Result!.Message);
         await using var check = api.NewDbContext();
         Assert.NotNull(await check.Users.Where(u => u.Id == user.Id).Select(u => u.LockoutUntil).SingleAsync());
     }

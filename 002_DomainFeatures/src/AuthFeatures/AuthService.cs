@@ -54,7 +54,9 @@ public partial class AuthService : IAuthService
         var now = DevCode.CurrentMyanmarDateTime;
         if (user.LockoutUntil is not null && user.LockoutUntil > now)
         {
-            return Result<LoginResponseModel>.BadRequestError("Too many failed login attempts. Please try again later.");
+            // Same cost and message as an unknown username, so a locked account is not distinguishable.
+            BCrypt.Net.BCrypt.Verify(request.Password, DummyPasswordHash.Value, enhancedEntropy: false);
+            return Result<LoginResponseModel>.BadRequestError(InvalidLoginMessage);
         }
 
         // Never reveal whether the username exists: both branches return the same message.
