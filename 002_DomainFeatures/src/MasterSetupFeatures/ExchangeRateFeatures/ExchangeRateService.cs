@@ -248,7 +248,7 @@ namespace Domain.Features.MasterSetupFeatures.ExchangeRateFeatures
             // CreateExchangeRateAsync closes that rate the day before the new start instead of
             // rejecting it. An open-ended rate starting on or after the new start still counts as
             // an overlap.
-            if (request.EndDate == null)
+            if (request.EndDate == null && request.Id <= 0)
             {
                 query = query.Where(x => !(x.EndDate == null && x.StartDate < reqStart));
             }
