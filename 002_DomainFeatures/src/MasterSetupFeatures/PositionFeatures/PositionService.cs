@@ -136,9 +136,13 @@ public class PositionService : IPositionService
                 return Result<PositionResponseModel>.NotFoundError("{0} is not found.".Format("Position"), null);
             }
 
-            // Mapping copies every request field onto the tracked entity, CreatedDate and DelFlg
-            // included.
+            // Mapping copies every request field onto the tracked entity; CreatedDate and DelFlg
+            // are restored afterwards.
+            var createdDate = data.CreatedDate;
+            var delFlg = data.DelFlg;
             request.Adapt(data);
+            data.CreatedDate = createdDate;
+            data.DelFlg = delFlg;
             // UpdatedDate is stamped after mapping so the request cannot set it.
             data.UpdatedDate = _baseService.CurrentMyanmarDateTime;
 
