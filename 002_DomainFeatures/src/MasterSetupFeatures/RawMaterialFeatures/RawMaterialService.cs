@@ -157,11 +157,13 @@ namespace Domain.Features.MasterSetupFeatures.RawMaterialFeatures
                     return Result<RawMaterialResponseModel>.NotFoundError("{0} is not found.".Format("Raw Material"));
                 }
 
-                // Mapster copies every request field onto the tracked entity, RmCode included, so
-                // a client can change the code on update.
+                // Mapster copies every request field onto the tracked entity; the stored RmCode is
+                // kept, so a client cannot change it on update.
+                var rmCode = item.RmCode;
                 request.Adapt(item);
+                item.RmCode = rmCode;
 
-                // An empty code coming from the request is replaced with the placeholder so the
+                // An empty stored code is replaced with the placeholder so the
                 // column never holds blank text.
                 if (string.IsNullOrWhiteSpace(item.RmCode))
                 {
