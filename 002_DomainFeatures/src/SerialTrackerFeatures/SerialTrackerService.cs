@@ -37,12 +37,25 @@ public class SerialTrackerService(AppDbContext context, IBaseService baseService
 
         if (increment)
         {
-            // Actually increment the number (for creation)
-            tracker.LastNumber += 1;
-            tracker.ModifiedDate = baseService.CurrentMyanmarDateTime;
-            context.SerialTrackers.Update(tracker);
-            await context.SaveChangesAsync();
-            return FormatSerialCode(tracker.Prefix, tracker.LastNumber, tracker.DigitCount);
+            // Actually increment the number (for creation) in the database and read it back in one transaction
+            var modifiedDate = baseService.CurrentMyanmarDateTime;
+            await using var transaction = context.Database.CurrentTransaction == null
+                ? await context.Database.BeginTransactionAsync()
+                : null;
+            await context.SerialTrackers
+                .Where(x => x.Prefix == prefix && !x.DelFg)
+                .ExecuteUpdateAsync(s => s
+                    .SetProperty(x => x.LastNumber, x => x.LastNumber + 1)
+                    .SetProperty(x => x.ModifiedDate, modifiedDate));
+            var lastNumber = await context.SerialTrackers
+                .Where(x => x.Prefix == prefix && !x.DelFg)
+                .Select(x => x.LastNumber)
+                .FirstAsync();
+            if (transaction != null)
+            {
+                await transaction.CommitAsync();
+            }
+            return FormatSerialCode(tracker.Prefix, lastNumber, tracker.DigitCount);
         }
         else
         {
@@ -56,23 +69,12 @@ public class SerialTrackerService(AppDbContext context, IBaseService baseService
     /// </summary>
     public async Task<string?> GenerateUniqueSerialCodeAsync(string prefix, Func<string, Task<bool>> isCodeTakenAsync)
     {
-        var tracker = await GetSerialTrackerByPrefixAsync(prefix);
-        if (tracker == null)
-        {
-            return null;
-        }
-
-        string code;
+        string? code;
         do
         {
-            tracker.LastNumber += 1;
-            code = FormatSerialCode(tracker.Prefix, tracker.LastNumber, tracker.DigitCount);
-        } while (await isCodeTakenAsync(code));
-
-        // Update the tracker
-        tracker.ModifiedDate = baseService.CurrentMyanmarDateTime;
-        context.SerialTrackers.Update(tracker);
-        await context.SaveChangesAsync();
+            // Each number is taken by the database's own increment, as for creation above
+            code = await GenerateSerialCodeAsync(prefix, true);
+        } while (code != null && await isCodeTakenAsync(code));
 
         return code;
     }
