@@ -58,11 +58,11 @@ namespace CompiledAvaloniaXaml
                 }
             });
 
-            rootInstance.Add(new Style(x => x.OfType<Button>().Class("header-icon").Class(":pointerover"))
+            rootInstance.Add(new Style(x => x.OfType<Button>().Class("header-icon").Class(":pointerover").Template().OfType<ContentPresenter>().Name("PART_ContentPresenter"))
             {
                 Setters =
                 {
-                    new Setter(TemplatedControl.BackgroundProperty, new DynamicResourceExtension("color-accent-subtle")),
+                    new Setter(ContentPresenter.BackgroundProperty, new DynamicResourceExtension("color-accent-subtle")),
                 }
             });
 
