@@ -398,7 +398,7 @@ public partial class RawMaterialIssueDialogViewModel : ViewModelBase
     private static string FormatQuantity(decimal value)
     {
         // Zero is shown as an empty box, so a blank field and a zero read the same.
-        return value == 0 ? string.Empty : value.ToString("0", CultureInfo.InvariantCulture);
+        return value == 0 ? string.Empty : value.ToString("0.############################", CultureInfo.InvariantCulture);
     }
 
     [RelayCommand(CanExecute = nameof(CanSave))]
