@@ -292,6 +292,8 @@ public partial class ProductUnitFormViewModel : ViewModelBase
         try
         {
             var response = await _apiService.GetNextSerialCode("PU");
+            // A saved unit loaded meanwhile keeps its own code.
+            if (Unit.Id > 0) return;
             if (response is { IsSuccess: true, Data: not null })
             {
                 Unit.UnitCode = response.Data;
