@@ -301,6 +301,7 @@ public partial class PurifiedWaterProductFormViewModel : ViewModelBase
         try
         {
             var result = await _apiService.GetNextSerialCode("WP");
+            if (Product.Id > 0) return;
             if (result != null && result.IsSuccess && result.Data != null)
             {
                 Product.ProductCode = result.Data;
