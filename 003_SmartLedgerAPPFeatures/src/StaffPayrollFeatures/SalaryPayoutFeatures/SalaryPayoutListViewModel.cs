@@ -210,7 +210,9 @@ public partial class SalaryPayoutListViewModel : ViewModelBase, ITabRefreshable
 
             // The grid reloads after both success and failure, so it shows what the server now
             // holds.
+            var calculateError = ErrorMessage;
             await DataGrid.ReloadServerDataAsync();                                             // တွက်ချက်ပြီး ဒေတာ ပြန်ဆွဲယူမည်
+            if (calculateError.Length > 0 && ErrorMessage.Length == 0) ErrorMessage = calculateError;
         }
         catch (Exception ex)
         {
