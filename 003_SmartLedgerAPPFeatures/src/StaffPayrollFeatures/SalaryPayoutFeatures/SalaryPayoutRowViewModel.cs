@@ -279,6 +279,7 @@ public partial class SalaryPayoutRowViewModel : ObservableObject
     {
         // The attendance completeness numbers come from the detail call, so hydrate before the guard.
         await EnsureDetailLoadedAsync();
+        if (!IsHydrated) return;
 
         // This is false without job history. When it is false, pay-out proceeds with no prompt.
         if (IsAttendanceIncomplete)
