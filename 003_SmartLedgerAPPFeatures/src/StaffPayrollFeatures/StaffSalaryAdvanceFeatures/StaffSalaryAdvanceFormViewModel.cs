@@ -417,7 +417,13 @@ public partial class StaffSalaryAdvanceFormViewModel : ViewModelBase
             // Load advance history
             await LoadAdvanceHistoryAsync(staffId);
         }
-        catch { }
+        catch (Exception ex)
+        {
+            SelectedEmployeeBaseSalary = 0;
+            await Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() => AdvanceHistory.Clear());
+            RecalculateTotals();
+            ErrorMessage = "ဒေတာ ဆွဲယူခြင်း မအောင်မြင်ပါ: " + ex.Message;
+        }
     }
 
     private async Task LoadAdvanceHistoryAsync(int staffId)
@@ -946,6 +952,7 @@ public partial class StaffSalaryAdvanceFormViewModel : ViewModelBase
     {
         // For an advance not yet saved, this only changes form state. A saved advance (Id above 0)
         // is sent to the update endpoint.
+        RemainingAmount = 0;
         Advance.RemainingAmount = 0;
         Advance.IsSettled = true;
         OnPropertyChanged(nameof(Advance));
