@@ -43,6 +43,7 @@ namespace Shared.Base
                 HttpOnly = true,
                 Expires = expireTime,
                 IsEssential = true,
+                Secure = true,
                 SameSite = SameSiteMode.None,
             });
         }
