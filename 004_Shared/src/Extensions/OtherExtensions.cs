@@ -408,7 +408,7 @@ namespace Shared.Extensions
 
         public static DateTime ToMyanmarDateTime(this DateTime dateTime) {
 
-            return TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TZConvert.GetTimeZoneInfo("Asia/Yangon"));
+            return TimeZoneInfo.ConvertTimeFromUtc(dateTime, TZConvert.GetTimeZoneInfo("Asia/Yangon"));
         
         }
 
@@ -421,7 +421,7 @@ namespace Shared.Extensions
 
         public static string TimeAgo(this DateTime dateTime)
         {
-            TimeSpan time = ToMyanmarDateTime(DateTime.Now) - dateTime;
+            TimeSpan time = ToMyanmarDateTime(DateTime.UtcNow) - dateTime;
 
             if (time.TotalSeconds < 60)
             {
