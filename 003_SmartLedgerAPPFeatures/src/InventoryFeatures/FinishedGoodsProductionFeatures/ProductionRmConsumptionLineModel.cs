@@ -17,8 +17,8 @@ namespace SmartLedgerAPP.Features.InventoryFeatures.FinishedGoodsProductionFeatu
         public string? Remark { get; set; }
         public string? UsedQtyText
         {
-            // Shows whole numbers only, e.g. 12.4 as "12"; zero shows blank.
-            get => UsedQty == 0m ? string.Empty : UsedQty.ToString("0", CultureInfo.InvariantCulture);
+            // Shows the stored decimals, e.g. 12.4 as "12.4"; zero shows blank.
+            get => UsedQty == 0m ? string.Empty : UsedQty.ToString("0.############################", CultureInfo.InvariantCulture);
             set
             {
                 var decimalValue = ParseQuantity(value);
