@@ -51,6 +51,33 @@ public class ProductSetupTests : MasterSetupTestBase
     }
 
     [Fact]
+    public async Task Raw_material_update_keeps_the_generated_code()
+    {
+        var category = await NewCategoryAsync("RAW");
+        var name = Unique("rm");
+        await Ok<RawMaterialResponseModel>("api/RawMaterial/Create", new RawMaterialRequestModel { Name = name, CategoryId = category.Id });
+        var row = Assert.Single(await Find<RawMaterialResponseModel>("RawMaterial", name));
+
+        // An update that does not carry the code.
+        await Ok<RawMaterialResponseModel>("api/RawMaterial/Update", new RawMaterialRequestModel { Id = row.Id, Name = name, CategoryId = category.Id, Remark = "v2" });
+
+        Assert.Equal(row.RmCode, (await Ok<RawMaterialResponseModel>("api/RawMaterial/GetById", row.Id))!.RmCode);
+    }
+
+    [Fact]
+    public async Task Concurrent_creates_get_distinct_serial_codes()
+    {
+        await NewCategoryAsync("RAW");
+        var names = Enumerable.Range(0, 8).Select(_ => Unique("cc")).ToList();
+        await Task.WhenAll(names.Select(name => Ok<CategoryResponseModel>("api/Category/Create", new CategoryRequestModel { Name = name, Type = "RAW" })));
+
+        var codes = new List<string>();
+        foreach (var name in names)
+            codes.Add(Assert.Single(await Find<CategoryResponseModel>("Category", name)).CateCode);
+        Assert.Equal(names.Count, codes.Distinct().Count());
+    }
+
+    [Fact]
     public async Task Product_round_trip_lists_category_and_unit_names()
     {
         var category = await NewCategoryAsync("PRODUCT");

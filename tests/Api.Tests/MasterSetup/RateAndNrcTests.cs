@@ -37,6 +37,12 @@ public class RateAndNrcTests : MasterSetupTestBase
         await Ok<ExchangeRateResponseModel>("api/ExchangeRate/Create", Rate(currency, "2024-03-10"));
         var rates = (await Find<ExchangeRateResponseModel>("ExchangeRate", currency)).OrderBy(x => x.StartDate).ToList();
         Assert.Equal([new DateOnly(2024, 3, 9), null], rates.Select(x => x.EndDate));
+
+        // An update to an open end, after the open rate, would leave two open rates.
+        await Ok<ExchangeRateResponseModel>("api/ExchangeRate/Create", Rate(currency, "2023-06-01", "2023-06-30"));
+        var moved = Rate(currency, "2024-06-01");
+        moved.Id = (await Find<ExchangeRateResponseModel>("ExchangeRate", currency)).Single(x => x.StartDate.Year == 2023).Id;
+        await Refused<ExchangeRateResponseModel>("api/ExchangeRate/Update", moved, EnumRespType.DuplicateRecord);
     }
 
     [Fact]
