@@ -2,24 +2,14 @@ using Database.AppDbContextModels;
 
 namespace Domain.Features.AuthFeatures;
 
-public class AccessTokenModel
+public interface ITokenService
 {
-    public string Token { get; set; } = string.Empty;
+    AccessTokenModel CreateAccessToken(User user);
 
-    public DateTime ExpiresAt { get; set; }
-}
-
-public class RefreshTokenModel
-{
-    /// <summary>
-    /// Raw token returned to the client. It is never stored.
-    /// </summary>
-    public string RawToken { get; set; } = string.Empty;
+    RefreshTokenModel CreateRefreshToken();
 
     /// <summary>
-    /// Hash of the raw token. Only this hash is stored.
+    /// Must stay deterministic: the same raw token always gives the same hash.
     /// </summary>
-    public string TokenHash { get; set; } = string.Empty;
-
-    public DateTime ExpiresAt { get; set; }
+    string HashRefreshToken(string rawToken);
 }

@@ -1,4 +1,4 @@
-namespace Shared.Constatnts
+namespace Shared.Constants
 {
     public class ConstantClaimCode
     {

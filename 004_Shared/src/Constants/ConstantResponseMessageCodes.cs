@@ -1,4 +1,4 @@
-namespace Shared.Constatnts
+namespace Shared.Constants
 {
     /// <summary> the constant strings. </summary>
     public class ConstantResponseCode
