@@ -26,8 +26,8 @@ public partial class AppDbContext
         modelBuilder.Entity<ExpenseDailyCounter>().HasKey(x => x.ExpenseDate);
         modelBuilder.Entity<SaleInvoiceDailyCounter>().HasKey(x => x.InvoiceDate);
 
-        modelBuilder.Entity<PurifiedWaterProduct>().HasOne(x => x.Categoryname).WithMany().HasForeignKey(x => x.CategoryId);
-        modelBuilder.Entity<PurifiedWaterProduct>().HasOne(x => x.Unitname).WithMany().HasForeignKey(x => x.UnitId);
+        modelBuilder.Entity<PurifiedWaterProduct>().HasOne(x => x.Category).WithMany().HasForeignKey(x => x.CategoryId);
+        modelBuilder.Entity<PurifiedWaterProduct>().HasOne(x => x.Unit).WithMany().HasForeignKey(x => x.UnitId);
         modelBuilder.Entity<RmAdjustmentReplacement>().HasOne(x => x.ReceivedByNavigation).WithMany().HasForeignKey(x => x.ReceivedBy);
         modelBuilder.Entity<RmPurchaseReceipt>().HasOne(x => x.ReceivedByNavigation).WithMany().HasForeignKey(x => x.ReceivedBy);
         modelBuilder.Entity<RmPurchaseItem>().HasMany(x => x.Receipts).WithOne().HasForeignKey(x => x.PurchaseItemId);

@@ -16,7 +16,7 @@ public partial class PurifiedWaterProduct
     public DateTime? ModifiedDate { get; set; }
     public int? ModifiedBy { get; set; }
 
-    public virtual Category? Categoryname { get; set; }
+    public virtual Category? Category { get; set; }
 
-    public virtual ProductUnit? Unitname { get; set; }
+    public virtual ProductUnit? Unit { get; set; }
 }

@@ -199,25 +199,25 @@ public class RmStockLedgerService : IRmStockLedgerService
             .Where(x => x.RawMaterialId == request.RawMaterialId)
                 .GroupJoin(
                     _context.RawMaterials.Where(x => !x.DelFg),
-                        og => og.RawMaterialId,
-                        i => i.Id,
-                    (og, i) => new { og, i })
-                .SelectMany(x => x.i.DefaultIfEmpty(), (x, i) => new { x.og, i });
+                        ledger => ledger.RawMaterialId,
+                        material => material.Id,
+                    (ledger, materials) => new { ledger, materials })
+                .SelectMany(x => x.materials.DefaultIfEmpty(), (x, material) => new { x.ledger, material });
 
         // A null MovementType means no filter on type. The date bounds are inclusive on both ends.
         if (request.MovementType != null)
         {
-            query = query.Where(x => x.og.MovementType == request.MovementType);
+            query = query.Where(x => x.ledger.MovementType == request.MovementType);
         }
 
         if (request.FromDate.HasValue)
         {
-            query = query.Where(x => x.og.MovementDate >= request.FromDate.Value);
+            query = query.Where(x => x.ledger.MovementDate >= request.FromDate.Value);
         }
 
         if (request.ToDate.HasValue)
         {
-            query = query.Where(x => x.og.MovementDate <= request.ToDate.Value);
+            query = query.Where(x => x.ledger.MovementDate <= request.ToDate.Value);
         }
 
         var queryData = await query.ToListAsync();
@@ -225,18 +225,18 @@ public class RmStockLedgerService : IRmStockLedgerService
         // is allowed here.
         var rows = queryData.Select(x => new RmStockLedgerResponseModel
         {
-            Id = x.og.Id,
-            RawMaterialId = x.og.RawMaterialId,
-            RmCode = x.i?.RmCode ?? string.Empty,
-            RmName = x.i?.Name ?? string.Empty,
-            MovementType = x.og.MovementType,
-            SourceTable = x.og.SourceTable,
-            SourceId = x.og.SourceId,
-            QtyChange = x.og.QtyChange,
-            BalanceAfter = x.og.BalanceAfter ?? 0,
-            MovementDate = x.og.MovementDate,
-            Remark = x.og.Remark,
-            CreatedDate = x.og.CreatedDate
+            Id = x.ledger.Id,
+            RawMaterialId = x.ledger.RawMaterialId,
+            RmCode = x.material?.RmCode ?? string.Empty,
+            RmName = x.material?.Name ?? string.Empty,
+            MovementType = x.ledger.MovementType,
+            SourceTable = x.ledger.SourceTable,
+            SourceId = x.ledger.SourceId,
+            QtyChange = x.ledger.QtyChange,
+            BalanceAfter = x.ledger.BalanceAfter ?? 0,
+            MovementDate = x.ledger.MovementDate,
+            Remark = x.ledger.Remark,
+            CreatedDate = x.ledger.CreatedDate
         }).ToList();
 
         return Shared.Result<List<RmStockLedgerResponseModel>>.Success(rows);

@@ -63,9 +63,7 @@ public partial class PurifiedWaterProductService : IPurifiedWaterProductService
 
             query = query.Sort(request.PageSetting);
 
-            Result<PagingResponse<PurifiedWaterProductResponseModel>> response = query.ToPageResponse(request.PageSetting);
-
-            return response;
+            return query.ToPageResponse(request.PageSetting);
         }
         catch (Exception)
         {
@@ -253,8 +251,8 @@ public partial class PurifiedWaterProductService : IPurifiedWaterProductService
                     Id = r.Id,
                     ProductCode = r.ProductCode,
                     ProductName = r.ProductName,
-                    CategoryName = r.Categoryname != null ? r.Categoryname.Name : string.Empty,
-                    UnitName = r.Unitname != null ? r.Unitname.UnitName : string.Empty,
+                    CategoryName = r.Category != null ? r.Category.Name : string.Empty,
+                    UnitName = r.Unit != null ? r.Unit.UnitName : string.Empty,
                     SuggestionPrice = r.SuggestionPrice ?? 0
                 })
                 .ToListAsync();

@@ -698,23 +698,23 @@ public class SalaryPayoutService(
     {
         // Any existing row counts here, including a CALCULATED one, so the figures shown come from
         // the stored row rather than a fresh computation.
-        bool isPaid = existingPayroll != null;
+        bool hasStoredPayroll = existingPayroll != null;
         (bool canCalculate, bool canPayOut) = ComputeActionFlags(computation.HasJobHistory, existingPayroll);
 
         // Stored values win over the fresh computation so a PAID month still shows what was
         // actually paid after later benefit, deduction or advance changes.
-        decimal baseSalaryUsed = isPaid ? existingPayroll!.BaseSalary : computation.BaseSalaryUsed;
-        int totalAbsentDays = isPaid ? existingPayroll!.TotalAbsentDays : computation.TotalAbsentDays;
-        decimal attendanceBonus = isPaid ? existingPayroll!.AttendanceBonus : computation.AttendanceBonus;
-        int? attendanceBonusSettingId = isPaid ? existingPayroll!.AttendanceBonusSettingId : computation.AttendanceBonusSettingId;
-        decimal totalBenefits = isPaid ? existingPayroll!.TotalBenefits : computation.TotalBenefits;
-        decimal totalDeductions = isPaid ? existingPayroll!.TotalDeductions : computation.TotalDeductions;
-        decimal advanceDeduction = isPaid ? existingPayroll!.AdvanceDeduction : computation.AdvanceDeduction;
-        decimal netPayable = isPaid ? existingPayroll!.NetPayable : computation.NetPayable;
+        decimal baseSalaryUsed = hasStoredPayroll ? existingPayroll!.BaseSalary : computation.BaseSalaryUsed;
+        int totalAbsentDays = hasStoredPayroll ? existingPayroll!.TotalAbsentDays : computation.TotalAbsentDays;
+        decimal attendanceBonus = hasStoredPayroll ? existingPayroll!.AttendanceBonus : computation.AttendanceBonus;
+        int? attendanceBonusSettingId = hasStoredPayroll ? existingPayroll!.AttendanceBonusSettingId : computation.AttendanceBonusSettingId;
+        decimal totalBenefits = hasStoredPayroll ? existingPayroll!.TotalBenefits : computation.TotalBenefits;
+        decimal totalDeductions = hasStoredPayroll ? existingPayroll!.TotalDeductions : computation.TotalDeductions;
+        decimal advanceDeduction = hasStoredPayroll ? existingPayroll!.AdvanceDeduction : computation.AdvanceDeduction;
+        decimal netPayable = hasStoredPayroll ? existingPayroll!.NetPayable : computation.NetPayable;
         // A stored payroll row keeps no absence deduction column, so it is rebuilt from the stored
         // parts. This only holds while ComputeAmounts keeps net = base − absence + bonus +
         // benefits − deductions − advance.
-        decimal absenceDeduction = isPaid
+        decimal absenceDeduction = hasStoredPayroll
             ? baseSalaryUsed + attendanceBonus + totalBenefits - totalDeductions - advanceDeduction - netPayable
             : computation.AbsenceDeduction;
 
