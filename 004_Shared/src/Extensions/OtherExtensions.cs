@@ -143,8 +143,7 @@ namespace Shared.Extensions
         public static bool RequireToActivate(this DateTime? date)
         {
             var year = DateTime.UtcNow.ToMyanmarDateTime().Year;
-            int? question = year - date?.Year;
-            return question > 1;
+            return year - date?.Year > 1;
         }
 
 

@@ -66,9 +66,9 @@ public class DuplicateKeyExceptionFilter : IExceptionFilter
         // DbUpdateException, sometimes more than one level deep.
         for (Exception? ex = exception; ex != null; ex = ex.InnerException)
         {
-            // 1062 is MySQL's duplicate-entry code. Other constraint errors, such as a foreign-key
-            // failure, are not caught here.
-            if (ex is MySqlException mySqlException && (int)mySqlException.ErrorCode == 1062)
+            // DuplicateKeyEntry (1062) is MySQL's duplicate-entry code. Other constraint errors, such
+            // as a foreign-key failure, are not caught here.
+            if (ex is MySqlException mySqlException && mySqlException.ErrorCode == MySqlErrorCode.DuplicateKeyEntry)
             {
                 return true;
             }

@@ -209,9 +209,7 @@ public class ExpenseRecordService : IExpenseRecordService
             .Search(request.PageSetting, searchColumns)
             .Sort(request.PageSetting);
 
-        var response = sortedData.ToPageResponse(request.PageSetting);
-
-        return response;
+        return sortedData.ToPageResponse(request.PageSetting);
     }
 
     // =============================================

@@ -37,8 +37,7 @@ namespace Domain.Features.InventoryFeatures.ProductStockBalanceFeatures
                 var searchableColumns = GetSearchableColumns();
                 query = query.Search(request.PageSetting, searchableColumns);
                 query = query.Sort(request.PageSetting);
-                var response = query.ToPageResponse(request.PageSetting);
-                return response;
+                return query.ToPageResponse(request.PageSetting);
             }
             catch (Exception) { throw; }
         }

@@ -90,7 +90,7 @@ public class RmPurchaseReceiptService : IRmPurchaseReceiptService
                 PurchaseItemId = item.Id,
                 ReceivedQty = request.ReceivedQty,
                 RemainingQty = newRemaining < 0 ? 0 : newRemaining,
-                RevisedExpectedDate = isFullyReceived ? (DateOnly?)null : request.RevisedExpectedDate,
+                RevisedExpectedDate = isFullyReceived ? null : request.RevisedExpectedDate,
                 ReceivedBy = request.ReceivedBy,
                 ReceiptDate = request.ReceiptDate,
                 Remark = request.Remark,

@@ -83,9 +83,7 @@ public class AgentSetupService : IAgentSetupService
             var columns = GetSearchableColumns();
             query = query.Search(request.PageSetting, columns);
             query = query.Sort(request.PageSetting);
-            var vendorResponse = query.ToPageResponse(request.PageSetting);
-
-            return vendorResponse;
+            return query.ToPageResponse(request.PageSetting);
         }
         catch (Exception)
         {

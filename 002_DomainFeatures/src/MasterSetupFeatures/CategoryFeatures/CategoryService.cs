@@ -80,9 +80,7 @@ namespace Domain.Features.MasterSetupFeatures.CategoryFeatures
                 query = query.Sort(request.PageSetting);
                 // This is not awaited, so the method runs synchronously even though it is declared
                 // async.
-                var response = query.ToPageResponse(request.PageSetting);
-
-                return response;
+                return query.ToPageResponse(request.PageSetting);
             }
             catch (Exception ex)
             {

@@ -257,8 +257,7 @@ namespace Domain.Features.MasterSetupFeatures.ExchangeRateFeatures
                 x.StartDate <= reqEnd &&
                 (x.EndDate ?? DateOnly.MaxValue) >= reqStart);
 
-            bool result = await query.AnyAsync();
-            return result;
+            return await query.AnyAsync();
         }
 
         /// <summary>

@@ -53,13 +53,11 @@ namespace Domain.Features.MasterSetupFeatures.RawMaterialFeatures
 
                 // Searching runs only over the column names from GetSearchableColumns, so a new
                 // searchable field must be added there too.
-                query = query.Search(request.PageSetting, (IEnumerable<string>)searchableColumns);
+                query = query.Search(request.PageSetting, searchableColumns);
                 // Sorting comes after the search so that paging sees the filtered, ordered set.
                 query = query.Sort(request.PageSetting);
 
-                var result = query.ToPageResponse(request.PageSetting);
-
-                return result;
+                return query.ToPageResponse(request.PageSetting);
             }
             catch (Exception)
             {
