@@ -13,7 +13,7 @@ namespace CompiledAvaloniaXaml
 {
     public partial class DataListStyles
     {
-        public static void PopulateStyles(System.IServiceProvider serviceProvider, Styles styles)
+        public static void PopulateLoginStyles(System.IServiceProvider serviceProvider, Styles styles)
         {
             styles.Add(CreateStyle(
                 Selectors.Class(Selectors.OfType(null, typeof(Panel)), "login-root"),

@@ -364,7 +364,7 @@ namespace CompiledAvaloniaXaml
                         new global::Avalonia.Styling.Setter(global::Avalonia.Controls.Primitives.TemplatedControl.TemplateProperty, new global::Avalonia.Markup.Xaml.Templates.ControlTemplate
                         {
                             Content = global::Avalonia.Markup.Xaml.XamlIl.Runtime.XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<global::Avalonia.Controls.Control>(
-                                (nint)(delegate*<global::System.IServiceProvider, object>)&XamlClosure_117.Build_1,
+                                (nint)(delegate*<global::System.IServiceProvider, object>)&SegmentTemplates.Build_1,
                                 s)
                         })
                     }

@@ -14,7 +14,7 @@ namespace CompiledAvaloniaXaml
 {
     public partial class DataListStyles
     {
-        private partial class XamlClosure_112
+        private partial class ThemeBrushes
         {
             /// <summary>
             /// Every builder here follows one pattern. It creates a new brush per call, resolves a

@@ -12,7 +12,7 @@ namespace CompiledAvaloniaXaml;
 
 public partial class DataListStyles
 {
-    private partial class XamlClosure_113
+    private partial class TimePickerTemplates
     {
         /// <summary>
         /// Tema do TimePicker: cores, borda, cantos arredondados e estados visuais.

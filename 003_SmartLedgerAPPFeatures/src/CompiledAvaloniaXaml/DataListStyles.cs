@@ -436,7 +436,7 @@ namespace CompiledAvaloniaXaml {
             SetValue(style, TemplatedControl.PaddingProperty, new Thickness(0, 0, 0, 0));
             // The template is built later through a function pointer into the template builder.
             // Each control that uses it gets its own copy of the visual tree.
-            SetTemplate(style, (nint)(delegate*<IServiceProvider, object>)&TemplateBuilderClosure.Build_1);
+            SetTemplate(style, (nint)(delegate*<IServiceProvider, object>)&ControlTemplates.Build_1);
             CloseStyle(style);
 
             // Tab bar scroll arrows
@@ -486,7 +486,7 @@ namespace CompiledAvaloniaXaml {
             SetValue(style, InputElement.CursorProperty, new Cursor(StandardCursorType.Hand));
             // The custom template must contain a Border named "TabPill" and Paths named
             // "TabFlareLeft" and "TabFlareRight". The styles below find those parts by name.
-            SetTemplate(style, (nint)(delegate*<IServiceProvider, object>)&TemplateBuilderClosure.Build_2);
+            SetTemplate(style, (nint)(delegate*<IServiceProvider, object>)&ControlTemplates.Build_2);
             CloseStyle(style);
 
             style = OpenStyle(InTemplate(Selectors.Class(tabItem(), ":pointerover"), typeof(Border), "TabPill"));
@@ -543,7 +543,7 @@ namespace CompiledAvaloniaXaml {
             SetValue(style, Layoutable.HeightProperty, 10d);
             // Here the template is built without pushing it onto the context's parent stack,
             // unlike SetTemplate.
-            SetTemplateDirect(style, (nint)(delegate*<IServiceProvider, object>)&TemplateBuilderClosure.Build_3);
+            SetTemplateDirect(style, (nint)(delegate*<IServiceProvider, object>)&ControlTemplates.Build_3);
             styles.Add(style);
 
             style = new Style { Selector = Selectors.Class(compactScrollBar(), ":vertical") };
@@ -579,7 +579,7 @@ namespace CompiledAvaloniaXaml {
             style = new Style { Selector = tabBarScrollBar() };
             // The tab bar scrollbar is 4px thick, so it takes almost no space under the tabs.
             SetValue(style, TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(transparentWhite));
-            SetTemplateDirect(style, (nint)(delegate*<IServiceProvider, object>)&TemplateBuilderClosure.Build_4);
+            SetTemplateDirect(style, (nint)(delegate*<IServiceProvider, object>)&ControlTemplates.Build_4);
             styles.Add(style);
 
             style = new Style { Selector = Selectors.Class(tabBarScrollBar(), ":horizontal") };

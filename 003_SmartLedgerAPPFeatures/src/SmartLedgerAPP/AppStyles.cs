@@ -33,7 +33,7 @@ public class HeaderStyles : Styles
 /// <summary>Login page.</summary>
 public class LoginStyles : Styles
 {
-    public LoginStyles(IServiceProvider serviceProvider) => StyleSheets.PopulateStyles(serviceProvider, this);
+    public LoginStyles(IServiceProvider serviceProvider) => StyleSheets.PopulateLoginStyles(serviceProvider, this);
 }
 
 /// <summary>Result, confirm and delete dialogs.</summary>

@@ -10,7 +10,7 @@ namespace SmartLedgerAPP.Features.Reusable.Charts;
 public static class ChartRenderer
 {
     public const string PrimaryBlue = "accent";
-    private const string TextMuted = "text-secondary";
+    private const string TextSecondary = "text-secondary";
     private const string GridLine = "border";
 
     public const double DonutHoleFraction = 0.62;
@@ -58,7 +58,7 @@ public static class ChartRenderer
 
         var barPlot = plot.Add.Bars(bars);
         barPlot.Horizontal = horizontal;
-        barPlot.ValueLabelStyle.ForeColor = Resolve(TextMuted);
+        barPlot.ValueLabelStyle.ForeColor = Resolve(TextSecondary);
         barPlot.ValueLabelStyle.FontSize = 12;
 
         // A wider margin at the value end leaves room for value labels drawn past the bars.
@@ -201,7 +201,7 @@ public static class ChartRenderer
         // The guide and the markers are created hidden once; ShowAreaHover moves them instead of
         // rebuilding the plot.
         hover.Guide = plot.Add.VerticalLine(0);
-        hover.Guide.Color = Resolve(TextMuted).WithAlpha(0.5);
+        hover.Guide.Color = Resolve(TextSecondary).WithAlpha(0.5);
         hover.Guide.LineWidth = 1;
         hover.Guide.LinePattern = ScottPlot.LinePattern.Dashed;
         hover.Guide.IsVisible = false;
@@ -308,7 +308,7 @@ public static class ChartRenderer
             axis.MinorTickStyle.Length = 0;
             axis.TickLabelStyle.IsVisible = true;
             axis.TickLabelStyle.FontSize = 12;
-            axis.TickLabelStyle.ForeColor = Resolve(TextMuted);
+            axis.TickLabelStyle.ForeColor = Resolve(TextSecondary);
         }
 
         plot.Grid.XAxisStyle.MajorLineStyle.IsVisible = true;

@@ -11,8 +11,8 @@ public static class MyanmarLineBreak
 {
     private const char ZeroWidthSpace = '\u200B';
 
-    private const char VirAma = '\u1039';
-    private const char AsAt = '\u103A';
+    private const char Virama = '\u1039';
+    private const char Asat = '\u103A';
     private const char DotBelow = '\u1037';
     private const char ConsonantKa = '\u1000';
     private const char ConsonantA = '\u1021';
@@ -68,7 +68,7 @@ public static class MyanmarLineBreak
     // optional dot below, the next char must not be asat or virama.
     private static bool StartsSyllable(string s, int i)
     {
-        if (!IsSyllableBase(s[i]) || s[i - 1] == VirAma)
+        if (!IsSyllableBase(s[i]) || s[i - 1] == Virama)
         {
             return false;
         }
@@ -80,7 +80,7 @@ public static class MyanmarLineBreak
         }
 
         // A base at the end of the string, or followed only by dot below, still starts a syllable.
-        return j >= s.Length || (s[j] != AsAt && s[j] != VirAma);
+        return j >= s.Length || (s[j] != Asat && s[j] != Virama);
     }
 
     private static bool IsSyllableBase(char c) =>

@@ -8,7 +8,7 @@ namespace SmartLedgerAPP.Features.StaffPayrollFeatures.AttendanceFeatures
     {
         public AttendanceListView()
         {
-            // Builds the layout (in code, see the .2 part); it must run before any child control is used.
+            // Builds the layout (in code, see AttendanceListView.Layout.cs); it must run before any child control is used.
             InitializeComponent();
         }
     }

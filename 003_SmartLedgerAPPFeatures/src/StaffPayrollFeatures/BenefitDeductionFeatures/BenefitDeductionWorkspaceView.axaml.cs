@@ -8,7 +8,7 @@ public partial class BenefitDeductionWorkspaceView : Window
     public BenefitDeductionWorkspaceView()
     {
         InitializeComponent();
-        // Each line row is built in code (BuildView, in the .2 part).
+        // Each line row is built in code (BuildView, in BenefitDeductionWorkspaceView.LineRow.cs).
         LinesList.ItemTemplate = new Avalonia.Controls.Templates.FuncDataTemplate<
             Domain.Features.StaffPayrollFeatures.StaffBenefitDeductionFeatures.StaffBenefitDeductionLineResponseModel>((_, _) => BuildView());
 
