@@ -42,15 +42,11 @@ public class SerialTrackerService(AppDbContext context, IBaseService baseService
             await using var transaction = context.Database.CurrentTransaction == null
                 ? await context.Database.BeginTransactionAsync()
                 : null;
-            await context.SerialTrackers
-                .Where(x => x.Prefix == prefix && !x.DelFg)
-                .ExecuteUpdateAsync(s => s
-                    .SetProperty(x => x.LastNumber, x => x.LastNumber + 1)
-                    .SetProperty(x => x.ModifiedDate, modifiedDate));
-            var lastNumber = await context.SerialTrackers
-                .Where(x => x.Prefix == prefix && !x.DelFg)
-                .Select(x => x.LastNumber)
-                .FirstAsync();
+            var trackerRow = context.SerialTrackers.Where(x => x.Id == tracker.Id);
+            await trackerRow.ExecuteUpdateAsync(s => s
+                .SetProperty(x => x.LastNumber, x => x.LastNumber + 1)
+                .SetProperty(x => x.ModifiedDate, modifiedDate));
+            var lastNumber = await trackerRow.Select(x => x.LastNumber).FirstAsync();
             if (transaction != null)
             {
                 await transaction.CommitAsync();
