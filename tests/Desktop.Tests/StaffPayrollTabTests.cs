@@ -150,6 +150,15 @@ public class StaffPayrollTabTests
         await detail.LoadAsync(staff.Id, Today.Year, Today.Month);
         new StaffAttendanceDetailView { DataContext = detail }.Show();
         Assert.Equal(1, detail.TotalAbsentDays);
+
+        // Stepping back and forward again before the first answer comes: the grid ends on this week alone.
+        fill.PreviousWeekCommand.Execute(null);
+        fill.NextWeekCommand.Execute(null);
+        await Until(() => !fill.IsLoading, "grid idle");
+        Assert.All(fill.Rows, r => Assert.Contains(r.Days, d => d.Date == Today));
+        await Task.Delay(1000);
+        Dispatcher.UIThread.RunJobs();
+        Assert.All(fill.Rows, r => Assert.Contains(r.Days, d => d.Date == Today));
     }
 
     [AvaloniaFact]

@@ -55,7 +55,9 @@ namespace Shared.Extensions
                 try
                 {
                     var dictionary = Encoding.UTF8.GetString(Convert.FromBase64String(encodedCookie)).ToObject<Dictionary<string, string>>();
-                    if (dictionary is not null)
+                    // The cookie carries no signature, so its claims count only for the user whose
+                    // bearer token the authentication handler has already checked.
+                    if (dictionary is not null && dictionary.GetValueOrDefault("UserId") == context.User.GetUserId()?.ToString())
                     {
                         userClaims.UserId = dictionary.GetValueOrDefault("UserId");
                         userClaims.Username = dictionary.GetValueOrDefault("UserName");

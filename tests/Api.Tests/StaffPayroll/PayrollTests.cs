@@ -134,7 +134,7 @@ public class PayrollTests(ApiFixture fixture)
 
         var summary = Assert.Single((await client.PostAsync<List<StaffBenefitDeductionStaffSummaryResponseModel>>("api/StaffBenefitDeduction/GetStaffSummaries",
             new StaffBenefitDeductionStaffSummaryListRequestModel { SearchKeyword = staff.StaffCode })).Result!.Data!);
-        Assert.Equal((6_000m, 8_000m, 14_000m), (summary.TotalBenefits, summary.TotalDeductions, summary.RemainingAmount));
+        Assert.Equal((6_000m, 8_000m, -2_000m), (summary.TotalBenefits, summary.TotalDeductions, summary.RemainingAmount));
 
         AssertSuccess(await client.PostAsync<bool>("api/StaffBenefitDeduction/SettleStaff", new StaffBenefitDeductionSettleRequestModel { StaffId = staff.Id }));
         var lines = (await client.PostAsync<List<StaffBenefitDeductionLineResponseModel>>("api/StaffBenefitDeduction/GetLines",

@@ -276,10 +276,9 @@ public class StaffBenefitDeductionService : IStaffBenefitDeductionService
                 // above include settled ones too.
                 var unsettledBenefits = staffBenefits.Where(b => !b.IsSettled).Sum(b => b.Amount);
                 var unsettledDeductions = staffDeductions.Where(d => !d.IsSettled).Sum(d => d.Amount);
-                // Benefits and deductions are added, not netted, because Amount is always positive
-                // after validation; e.g. 50,000 unsettled benefit plus 20,000 unsettled deduction
-                // gives 70,000.
-                var remaining = unsettledBenefits + unsettledDeductions;
+                // Amount is always positive after validation, so deductions are netted off the
+                // benefits; e.g. 50,000 unsettled benefit less 20,000 unsettled deduction gives 30,000.
+                var remaining = unsettledBenefits - unsettledDeductions;
 
                 string? settlementMonthDisplay = null;
                 // TargetMonth is stored as "yyyy-MM", so ordering the strings descending picks the

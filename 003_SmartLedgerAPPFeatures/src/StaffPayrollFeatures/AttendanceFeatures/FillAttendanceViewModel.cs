@@ -55,6 +55,9 @@ public partial class FillAttendanceViewModel : ViewModelBase
     [ObservableProperty]
     private string _statusMessage = string.Empty;
 
+    // Counts grid loads, so that only the latest one fills Rows and ends IsLoading.
+    private int _loadGeneration;
+
     public ObservableCollection<WeekRangeOption> WeekRangeOptions { get; } = [];
     public ObservableCollection<FillAttendanceRowViewModel> Rows { get; } = [];
     public ObservableCollection<DayHeaderViewModel> DayHeaders { get; } = [];
@@ -238,6 +241,7 @@ public partial class FillAttendanceViewModel : ViewModelBase
     private async Task LoadGridAsync()
     {
         if (SelectedWeekRange is null) return;
+        var generation = ++_loadGeneration;
         try
         {
             IsLoading = true;
@@ -261,6 +265,8 @@ public partial class FillAttendanceViewModel : ViewModelBase
                 PayrollMonth = SelectedMonth,
                 PageSetting = new PageSettingModel { PageNo = 1, PageSize = fullPageSize }
             });
+            // A later load (another week, or a refresh) started while this one waited; its rows win.
+            if (generation != _loadGeneration) return;
 
             // Rows are cleared only after the fetch returns, so the previous week's rows stay
             // visible while loading. If the request throws, this line is never reached and the old
@@ -306,15 +312,20 @@ public partial class FillAttendanceViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            ErrorMessage = $"ဒေတာဆွဲယူခြင်း မအောင်မြင်ပါ: {ex.Message}";
+            // A superseded load's failure is not shown; the latest load reports its own.
+            if (generation == _loadGeneration)
+                ErrorMessage = $"ဒေတာဆွဲယူခြင်း မအောင်မြင်ပါ: {ex.Message}";
         }
         finally
         {
-            IsLoading = false;
-            // This runs after ErrorMessage is final, so the empty-state text reflects whether this
-            // load failed.
-            EmptyMessage = ListStateMessages.For(loadFailed: !string.IsNullOrEmpty(ErrorMessage));
-            IsEmpty = Rows.Count == 0;
+            if (generation == _loadGeneration)
+            {
+                IsLoading = false;
+                // This runs after ErrorMessage is final, so the empty-state text reflects whether this
+                // load failed.
+                EmptyMessage = ListStateMessages.For(loadFailed: !string.IsNullOrEmpty(ErrorMessage));
+                IsEmpty = Rows.Count == 0;
+            }
         }
     }
 
